@@ -1,0 +1,825 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
+using ZEUS_CAST.Chione_MainWindow;
+
+namespace ZEUS_CAST.Page.ChioneLCDDisplay
+{
+    /// <summary>
+    /// DataTheme.xaml 的互動邏輯
+    /// </summary>
+    public partial class DataTheme : System.Windows.Controls.UserControl
+    {
+        /// <summary>
+        /// 1 × 1024 × 1024 × 200 = 209,715,200 bytes.
+        /// </summary>
+        private static readonly long MaxFileSize = 1 * 1024 * 1024 * 200; // 200MB
+
+        /// <summary>
+        /// These are built in InitializeComponent and stay null until it runs.
+        /// </summary>
+        internal StackPanel TestStackPanel;
+        internal MediaElement backgroundMediaViewer;
+        internal Image backgroundImage;
+        internal Canvas canvas;
+        internal Image overlayImage;
+        internal Grid Data4_4;
+        internal Grid GridFrameLCD_4_4;
+        internal TextBlock Data4_4TexTitle;
+        internal TextBlock Data4_4TexData;
+        internal TextBlock Data4_4TexDataUnit;
+        internal Grid Data1_4;
+        internal Grid B1_Data1_4A;
+        internal Grid GridFrameLCD_1_4A;
+        internal Grid B2_Data1_4A;
+        internal TextBlock Data1_4ATexTitle;
+        internal TextBlock Data1_4ATexData;
+        internal TextBlock Data1_4ATexDataUnit;
+        internal Grid B1_Data1_4B;
+        internal Grid GridFrameLCD_1_4B;
+        internal Grid B2_Data1_4B;
+        internal TextBlock Data1_4BTexTitle;
+        internal TextBlock Data1_4BTexData;
+        internal TextBlock Data1_4BTexDataUnit;
+        internal Grid B1_Data1_4C;
+        internal Grid GridFrameLCD_1_4C;
+        internal Grid B2_Data1_4C;
+        internal TextBlock Data1_4CTexTitle;
+        internal TextBlock Data1_4CTexData;
+        internal TextBlock Data1_4CTexDataUnit;
+        internal Grid B1_Data1_4D;
+        internal Grid GridFrameLCD_1_4D;
+        internal Grid B2_Data1_4D;
+        internal TextBlock Data1_4DTexTitle;
+        internal TextBlock Data1_4DTexData;
+        internal TextBlock Data1_4DTexDataUnit;
+        internal Grid GridFrameLCD_Img;
+        internal TabItem TabItem1;
+        internal ScrollViewer ScrollViewer_Infor;
+        internal UniformGrid UniformGridCpuId_Data;
+        internal TextBox TextBox_Infor;
+        internal Rectangle RectangleInfor_RGB;
+        internal Slider Slider_Color2;
+        internal Slider SliderInfor_R;
+        internal TextBox TextBoxInfor_R;
+        internal Slider SliderInfor_G;
+        internal TextBox TextBoxInfor_G;
+        internal Slider SliderInfor_B;
+        internal TextBox TextBoxInfor_B;
+        internal TabItem TabItem2;
+        internal TabItem TabItem_BkImg;
+        internal UniformGrid UniformGrid_Img;
+        internal TabItem TabItem_BkMp4;
+        internal UniformGrid UniformGrid_Mp4;
+        internal Button Add;
+        internal TextBlock TextBright;
+        internal TextBlock TextRotation;
+
+        // 建立畫面配置
+        public void InitializeComponent()
+        {
+            IsVisibleChanged += isVisibleChanged;
+
+            Grid root = new Grid();
+            root.ColumnDefinitions.Add(new ColumnDefinition());
+            root.ColumnDefinitions.Add(new ColumnDefinition());
+
+            // 左側：背景按鈕與LCD預覽
+            DockPanel previewDock = new DockPanel();
+            Grid.SetColumn(previewDock, 0);
+
+            TestStackPanel = new StackPanel { Orientation = Orientation.Horizontal };
+            for (int n = 0; n < 9; n++)
+            {
+                Button bkButton = new Button();
+                bkButton.Click += Button_Click;
+                TestStackPanel.Children.Add(bkButton);
+            }
+            DockPanel.SetDock(TestStackPanel, Dock.Top);
+            previewDock.Children.Add(TestStackPanel);
+
+            Grid preview = new Grid();
+
+            backgroundMediaViewer = new MediaElement
+            {
+                LoadedBehavior = MediaState.Manual,
+                UnloadedBehavior = MediaState.Manual
+            };
+            backgroundMediaViewer.MediaEnded += backgroundMediaElement_MediaEnded;
+            preview.Children.Add(backgroundMediaViewer);
+
+            backgroundImage = new Image();
+            preview.Children.Add(backgroundImage);
+
+            canvas = new Canvas();
+            preview.Children.Add(canvas);
+
+            overlayImage = new Image();
+            preview.Children.Add(overlayImage);
+
+            Data4_4 = new Grid();
+            Data4_4.MouseDown += MouseDown_GridFrameLCD_4_4;
+            GridFrameLCD_4_4 = new Grid();
+            StackPanel data4_4Panel = new StackPanel
+            {
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center
+            };
+            Data4_4TexTitle = new TextBlock();
+            Data4_4TexData = new TextBlock();
+            Data4_4TexDataUnit = new TextBlock();
+            data4_4Panel.Children.Add(Data4_4TexTitle);
+            data4_4Panel.Children.Add(Data4_4TexData);
+            data4_4Panel.Children.Add(Data4_4TexDataUnit);
+            GridFrameLCD_4_4.Children.Add(data4_4Panel);
+            Data4_4.Children.Add(GridFrameLCD_4_4);
+            preview.Children.Add(Data4_4);
+
+            Data1_4 = new Grid();
+            Data1_4.RowDefinitions.Add(new RowDefinition());
+            Data1_4.RowDefinitions.Add(new RowDefinition());
+            Data1_4.ColumnDefinitions.Add(new ColumnDefinition());
+            Data1_4.ColumnDefinitions.Add(new ColumnDefinition());
+            B1_Data1_4A = BuildQuarter(0, 0, out GridFrameLCD_1_4A, out B2_Data1_4A, out Data1_4ATexTitle, out Data1_4ATexData, out Data1_4ATexDataUnit);
+            B1_Data1_4B = BuildQuarter(0, 1, out GridFrameLCD_1_4B, out B2_Data1_4B, out Data1_4BTexTitle, out Data1_4BTexData, out Data1_4BTexDataUnit);
+            B1_Data1_4C = BuildQuarter(1, 0, out GridFrameLCD_1_4C, out B2_Data1_4C, out Data1_4CTexTitle, out Data1_4CTexData, out Data1_4CTexDataUnit);
+            B1_Data1_4D = BuildQuarter(1, 1, out GridFrameLCD_1_4D, out B2_Data1_4D, out Data1_4DTexTitle, out Data1_4DTexData, out Data1_4DTexDataUnit);
+            preview.Children.Add(Data1_4);
+
+            GridFrameLCD_Img = new Grid();
+            preview.Children.Add(GridFrameLCD_Img);
+
+            previewDock.Children.Add(preview);
+            root.Children.Add(previewDock);
+
+            // 右側：設定頁籤
+            DockPanel settingDock = new DockPanel();
+            Grid.SetColumn(settingDock, 1);
+
+            StackPanel borderPanel = new StackPanel { Orientation = Orientation.Horizontal };
+            DockPanel.SetDock(borderPanel, Dock.Bottom);
+
+            TabControl tabControl = new TabControl();
+
+            // 資訊頁
+            TabItem1 = new TabItem();
+            TabItem1.PreviewMouseDown += TabItem_PreviewMouseDown;
+            TabItem1.MouseDown += TabItem_MouseDown;
+            StackPanel inforPanel = new StackPanel();
+
+            ScrollViewer_Infor = new ScrollViewer();
+            UniformGridCpuId_Data = new UniformGrid();
+            RadioButton inforRadioButton = new RadioButton();
+            inforRadioButton.Click += RadioButton_ClickInfor;
+            UniformGridCpuId_Data.Children.Add(inforRadioButton);
+            ScrollViewer_Infor.Content = UniformGridCpuId_Data;
+            inforPanel.Children.Add(ScrollViewer_Infor);
+
+            TextBox_Infor = new TextBox();
+            inforPanel.Children.Add(TextBox_Infor);
+
+            RectangleInfor_RGB = new Rectangle();
+            inforPanel.Children.Add(RectangleInfor_RGB);
+
+            Slider_Color2 = new Slider();
+            Slider_Color2.ValueChanged += Slider_Color3_H_ValueChanged;
+            inforPanel.Children.Add(Slider_Color2);
+
+            SliderInfor_R = new Slider { Minimum = 0, Maximum = 255 };
+            SliderInfor_R.ValueChanged += SliderInfor_ValueChanged;
+            inforPanel.Children.Add(SliderInfor_R);
+            TextBoxInfor_R = new TextBox();
+            inforPanel.Children.Add(TextBoxInfor_R);
+
+            SliderInfor_G = new Slider { Minimum = 0, Maximum = 255 };
+            SliderInfor_G.ValueChanged += SliderInfor_ValueChanged;
+            inforPanel.Children.Add(SliderInfor_G);
+            TextBoxInfor_G = new TextBox();
+            inforPanel.Children.Add(TextBoxInfor_G);
+
+            SliderInfor_B = new Slider { Minimum = 0, Maximum = 255 };
+            SliderInfor_B.ValueChanged += SliderInfor_ValueChanged;
+            inforPanel.Children.Add(SliderInfor_B);
+            TextBoxInfor_B = new TextBox();
+            inforPanel.Children.Add(TextBoxInfor_B);
+
+            Button inforButton = new Button();
+            inforButton.Click += Button_MouseDownInfor;
+            inforPanel.Children.Add(inforButton);
+
+            TabItem1.Content = inforPanel;
+            tabControl.Items.Add(TabItem1);
+
+            // 背景頁
+            TabItem2 = new TabItem();
+            TabItem2.PreviewMouseDown += TabItem_PreviewMouseDown;
+            TabItem2.MouseDown += TabItem_MouseDown;
+            StackPanel bkPanel = new StackPanel();
+            TabControl bkTabControl = new TabControl();
+
+            TabItem_BkImg = new TabItem();
+            UniformGrid_Img = new UniformGrid();
+            RadioButton imgRadioButton = new RadioButton();
+            imgRadioButton.Click += RadioButton_Click_BkImg;
+            UniformGrid_Img.Children.Add(imgRadioButton);
+            TabItem_BkImg.Content = UniformGrid_Img;
+            bkTabControl.Items.Add(TabItem_BkImg);
+
+            TabItem_BkMp4 = new TabItem();
+            UniformGrid_Mp4 = new UniformGrid();
+            RadioButton mp4RadioButton = new RadioButton();
+            mp4RadioButton.Click += RadioButton_Click_BkMp4;
+            UniformGrid_Mp4.Children.Add(mp4RadioButton);
+            TabItem_BkMp4.Content = UniformGrid_Mp4;
+            bkTabControl.Items.Add(TabItem_BkMp4);
+
+            bkPanel.Children.Add(bkTabControl);
+
+            Add = new Button();
+            Add.Click += Button_Click_Add;
+            bkPanel.Children.Add(Add);
+
+            Button applyButton = new Button();
+            applyButton.Click += Button_Click_Apply;
+            bkPanel.Children.Add(applyButton);
+
+            TabItem2.Content = bkPanel;
+            tabControl.Items.Add(TabItem2);
+
+            // 亮度與旋轉
+            Border brightBorder = new Border();
+            brightBorder.MouseDown += Border_MouseDownBrightness_Rotation;
+            TextBright = new TextBlock();
+            brightBorder.Child = TextBright;
+            borderPanel.Children.Add(brightBorder);
+
+            Border rotationBorder = new Border();
+            rotationBorder.MouseDown += Border_MouseDownBrightness_Rotation;
+            TextRotation = new TextBlock();
+            rotationBorder.Child = TextRotation;
+            borderPanel.Children.Add(rotationBorder);
+
+            Border thirdBorder = new Border();
+            thirdBorder.MouseDown += Border_MouseDownBrightness_Rotation;
+            borderPanel.Children.Add(thirdBorder);
+
+            settingDock.Children.Add(borderPanel);
+            settingDock.Children.Add(tabControl);
+            root.Children.Add(settingDock);
+
+            Content = root;
+        }
+
+        /// <summary>
+        /// Builds one quarter cell and adds it to Data1_4 itself, so the caller must not add it
+        /// again. Data1_4 must already exist with two rows and two columns, or row and column 1
+        /// have nowhere to go.
+        /// </summary>
+        private Grid BuildQuarter(int row, int column, out Grid frame, out Grid inner, out TextBlock title, out TextBlock data, out TextBlock unit)
+        {
+            Grid outer = new Grid();
+            // Each quarter's outer grid takes the click, so a click anywhere in the cell reaches
+            // the handler.
+            outer.MouseDown += MouseDown_GridFrameLCD_1_4;
+            Grid.SetRow(outer, row);
+            Grid.SetColumn(outer, column);
+
+            frame = new Grid();
+            outer.Children.Add(frame);
+
+            inner = new Grid();
+            StackPanel textPanel = new StackPanel
+            {
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center
+            };
+            title = new TextBlock();
+            data = new TextBlock();
+            unit = new TextBlock();
+            textPanel.Children.Add(title);
+            textPanel.Children.Add(data);
+            textPanel.Children.Add(unit);
+            inner.Children.Add(textPanel);
+            outer.Children.Add(inner);
+
+            Data1_4.Children.Add(outer);
+            return outer;
+        }
+
+        /// <summary>
+        /// One sensor pass: it refreshes device names, formats the readings and writes the chosen
+        /// slots to the preview. It returns early when cpuid cannot be initialised or CpuRun is
+        /// off.
+        /// </summary>
+        public void Thread_FanIDxAll()
+        {
+            // 封裝的方法：獲取 usrData 的 Title
+            string FindName(UsrData usrData)
+            {
+                return usrData.Title;
+            }
+
+            // 更新 TextBlock 的封裝方法
+            void SetTextBlock(TextBlock T1t, string T1s, byte R, byte G, byte B)
+            {
+                // Invoke is synchronous, so every field update makes this pass wait for the UI
+                // thread. A pass runs twelve of these for the four-slot layout.
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    T1t.Text = T1s;
+                    // Alpha is fixed at 255, so user colours are always fully opaque.
+                    T1t.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, R, G, B));
+                    // An empty string collapses the block, so it takes no room in the centred
+                    // stack.
+                    T1t.Visibility = T1s.Length == 0 ? Visibility.Collapsed : Visibility.Visible;
+                }));
+            }
+            // 初始化
+            DTitA = DUitA = DDatA = "";
+            // Shown values are reset at the start of every pass, so an early return below leaves
+            // them empty rather than stale.
+            Ra = Ga = Ba = 0;
+
+            DTitB = DUitB = DDatB = "";
+            Rb = Gb = Bb = 0;
+
+
+            DTitC = DUitC = DDatC = "";
+            Rc = Gc = Bc = 0;
+
+
+            DTitD = DUitD = DDatD = "";
+            Rd = Gd = Bd = 0;
+
+            // Initialisation is retried once per pass. If cpuid is still null, the whole pass is
+            // skipped.
+            if (cpuid == null)
+            {
+                Init_CpuId();
+
+                if (cpuid == null)
+                {
+                    Console.WriteLine("Error: cpuid is not initialized.");
+                    return; // Exit the function if still null
+                }
+            }
+            // Device names are gathered before the CpuRun check, so they stay current even when
+            // readings are not.
+            CpuName = cpuid.sENSORcpuTEM.deviceName;
+
+            int i, j;
+
+            j = cpuid.ListSensorGpuTEM.Count;
+            // Only the first three GPUs get a name. Any further entries are ignored.
+            for (i = 0; i < j; i++)
+            {
+                if (i == 0)
+                {
+                    GpuName1 = cpuid.ListSensorGpuTEM[i].deviceName;
+                }
+                if (i == 1)
+                {
+                    GpuName2 = cpuid.ListSensorGpuTEM[i].deviceName;
+                }
+                if (i == 2)
+                {
+                    GpuName3 = cpuid.ListSensorGpuTEM[i].deviceName;
+                }
+            }
+            // The lists are replaced rather than cleared, so code holding an earlier list keeps
+            // its old contents.
+            DriveName = new List<string>();
+            j = cpuid.ListSensorDriveTEM.Count;
+            for (i = 0; i < j; i++)
+            {
+                DriveName.Add(cpuid.ListSensorDriveTEM[i].deviceName);
+            }
+            MemoryName = new List<string>();
+            j = cpuid.ListSensorMemoryTEM.Count;
+            for (i = 0; i < j; i++)
+            {
+                MemoryName.Add(cpuid.ListSensorMemoryTEM[i].deviceName);
+            }
+
+            MbName = cpuid.sENSORmbTEM.deviceName;
+
+            FanName = new List<string>();
+            j = cpuid.ListSensorFan.Count;
+            for (i = 0; i < j; i++)
+            {
+                FanName.Add(cpuid.ListSensorFan[i].sensorName);
+            }
+
+            FanNamePWM = new List<string>();
+            j = cpuid.ListSensorFanPWM.Count;
+            for (i = 0; i < j; i++)
+            {
+                FanNamePWM.Add(cpuid.ListSensorFanPWM[i].sensorName);
+            }
+
+            // Localised strings are refreshed once, after the first names are known, and the flag
+            // keeps it from repeating.
+            if (bool_UpdateUiWithLocalizedStrings)
+            {
+                UpdateUiWithLocalizedStrings();
+                bool_UpdateUiWithLocalizedStrings = false;
+            }
+
+            // With CpuRun off, names are refreshed but no readings are formatted or shown.
+            if (!CpuRun)
+            {
+                return;
+            }
+
+            // "0.0" keeps one decimal, so 45.27 becomes "45.3", with the current culture's decimal
+            // separator.
+            CpuTem = cpuid.sENSORcpuTEM.Value.ToString("0.0");
+            CpuUti = cpuid.sENSORcpuUTI.Value.ToString("0.0");
+            CpuPow = cpuid.sENSORcpuPOW.Value.ToString("0.0");
+            CpuClo = cpuid.sENSORcpuCLO.Value.ToString("0.0");
+            CpuVol = cpuid.sENSORcpuVOL.Value.ToString("0.0");
+            j = cpuid.ListSensorGpuTEM.Count;
+            // The GPU utilisation, clock and voltage lists are indexed by the temperature list's
+            // count, so each must be at least as long as ListSensorGpuTEM.
+            for (i = 0; i < j; i++)
+            {
+                if (i == 0)
+                {
+                    GpuTem1 = cpuid.ListSensorGpuTEM[i].Value.ToString("0.0");
+                    GpuUti1 = cpuid.ListSensorGpuUTI[i].Value.ToString("0.0");
+                    GpuClo1 = cpuid.ListSensorGpuCLO[i].Value.ToString("0.0");
+                    GpuVol1 = cpuid.ListSensorGpuVOL[i].Value.ToString("0.0");
+                }
+                if (i == 1)
+                {
+                    GpuTem2 = cpuid.ListSensorGpuTEM[i].Value.ToString("0.0");
+                    GpuUti2 = cpuid.ListSensorGpuUTI[i].Value.ToString("0.0");
+                    GpuClo2 = cpuid.ListSensorGpuCLO[i].Value.ToString("0.0");
+                    GpuVol2 = cpuid.ListSensorGpuVOL[i].Value.ToString("0.0");
+
+                }
+                if (i == 2)
+                {
+                    GpuTem3 = cpuid.ListSensorGpuTEM[i].Value.ToString("0.0");
+                    GpuUti3 = cpuid.ListSensorGpuUTI[i].Value.ToString("0.0");
+                    GpuClo3 = cpuid.ListSensorGpuCLO[i].Value.ToString("0.0");
+                    GpuVol3 = cpuid.ListSensorGpuVOL[i].Value.ToString("0.0");
+                }
+            }
+            DriveTem = new List<string>();
+            DriveUti = new List<string>();
+            j = cpuid.ListSensorDriveTEM.Count;
+            for (i = 0; i < j; i++)
+            {
+                // The drive utilisation list is indexed by the temperature count, so it must be at
+                // least as long.
+                DriveTem.Add(cpuid.ListSensorDriveTEM[i].Value.ToString("0.0"));
+                DriveUti.Add(cpuid.ListSensorDriveUTI[i].Value.ToString("0.0"));
+            }
+            MemoryTem = new List<string>();
+            j = cpuid.ListSensorMemoryTEM.Count;
+            for (i = 0; i < j; i++)
+            {
+                MemoryTem.Add(cpuid.ListSensorMemoryTEM[i].Value.ToString("0.0"));
+            }
+
+            MbTem = cpuid.sENSORmbTEM.Value.ToString("0.0");
+            MbUti = cpuid.sENSORmbUTI.Value.ToString("0.0");
+
+            FanValue = new List<string>();
+            j = cpuid.ListSensorFan.Count;
+            for (i = 0; i < j; i++)
+            {
+                // Fan values are rounded to whole numbers, so 1234.6 becomes "1235".
+                FanValue.Add(cpuid.ListSensorFan[i].Value.ToString("0"));
+            }
+
+            FanValuePWM = new List<string>();
+            j = cpuid.ListSensorFanPWM.Count;
+            for (i = 0; i < j; i++)
+            {
+                FanValuePWM.Add(cpuid.ListSensorFanPWM[i].Value.ToString("0"));
+            }
+
+            // While no information entries exist, the four slot sets are seeded with default names
+            // only once, guarded by NoteInitBool. The UI rebuild on the dispatcher still runs on
+            // every such pass.
+            if (InformationUi_List.Count == 0)
+            {
+                if (NoteInitBool)
+                {
+                    NoteInitBool = false;
+                    classDisplay.usrDataS1.usrDataA.InforName = CpuName;
+                    classDisplay.usrDataS1.usrDataB.InforName = GpuName1;
+                    classDisplay.usrDataS1.usrDataC.InforName = GpuName1;
+                    classDisplay.usrDataS1.usrDataD.InforName = MbName;
+
+
+                    classDisplay.usrDataS2.usrDataA.InforName = CpuName;
+                    classDisplay.usrDataS2.usrDataB.InforName = GpuName1;
+                    classDisplay.usrDataS2.usrDataC.InforName = GpuName1;
+                    classDisplay.usrDataS2.usrDataD.InforName = MbName;
+
+
+                    classDisplay.usrDataS3.usrDataA.InforName = CpuName;
+                    classDisplay.usrDataS3.usrDataB.InforName = GpuName1;
+                    classDisplay.usrDataS3.usrDataC.InforName = GpuName1;
+                    classDisplay.usrDataS3.usrDataD.InforName = MbName;
+
+
+                    classDisplay.usrDataS4.usrDataA.InforName = CpuName;
+                    classDisplay.usrDataS4.usrDataB.InforName = GpuName1;
+                    classDisplay.usrDataS4.usrDataC.InforName = GpuName1;
+                    classDisplay.usrDataS4.usrDataD.InforName = MbName;
+
+                    SetUserNote(0);
+                }
+                System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(UpdateUiWithLocalizedStrings));
+            }
+
+            // Layout 1 fills the single full-panel block. Layouts above 1 fill the four quarters,
+            // and 0 or below updates neither.
+            if (DataTheme_No == 1)
+            {
+                string DisplayTitle = FindName(usrDataSs.usrDataA);
+                string[] DisplayData = GetDisplayData(usrDataSs.usrDataA);
+                Ra = usrDataSs.usrDataA.R;
+                Ga = usrDataSs.usrDataA.G;
+                Ba = usrDataSs.usrDataA.B;
+
+                SetTextBlock(Data4_4TexTitle, DisplayTitle, (byte)Ra, (byte)Ga, (byte)Ba);
+                SetTextBlock(Data4_4TexData, DisplayData[0], (byte)Ra, (byte)Ga, (byte)Ba);
+                SetTextBlock(Data4_4TexDataUnit, DisplayData[1], (byte)Ra, (byte)Ga, (byte)Ba);
+
+                // These mirror exactly what the panel shows, so other readers get the same text
+                // and colour slots.
+                DTitA = DisplayTitle;
+                DDatA = DisplayData[0];
+                DUitA = DisplayData[1];
+            }
+            if (DataTheme_No > 1)
+            {
+                string DisplayTitle1 = FindName(usrDataSs.usrDataA);
+                string[] DisplayData1 = GetDisplayData(usrDataSs.usrDataA);
+                Ra = usrDataSs.usrDataA.R;
+                Ga = usrDataSs.usrDataA.G;
+                Ba = usrDataSs.usrDataA.B;
+
+                string DisplayTitle2 = FindName(usrDataSs.usrDataB);
+                string[] DisplayData2 = GetDisplayData(usrDataSs.usrDataB);
+                Rb = usrDataSs.usrDataB.R;
+                Gb = usrDataSs.usrDataB.G;
+                Bb = usrDataSs.usrDataB.B;
+
+                string DisplayTitle3 = FindName(usrDataSs.usrDataC);
+                string[] DisplayData3 = GetDisplayData(usrDataSs.usrDataC);
+                Rc = usrDataSs.usrDataC.R;
+                Gc = usrDataSs.usrDataC.G;
+                Bc = usrDataSs.usrDataC.B;
+
+                string DisplayTitle4 = FindName(usrDataSs.usrDataD);
+                string[] DisplayData4 = GetDisplayData(usrDataSs.usrDataD);
+                Rd = usrDataSs.usrDataD.R;
+                Gd = usrDataSs.usrDataD.G;
+                Bd = usrDataSs.usrDataD.B;
+
+                // 更新 TextBlock
+                SetTextBlock(Data1_4ATexTitle, DisplayTitle1, (byte)Ra, (byte)Ga, (byte)Ba);
+                SetTextBlock(Data1_4ATexData, DisplayData1[0], (byte)Ra, (byte)Ga, (byte)Ba);
+                SetTextBlock(Data1_4ATexDataUnit, DisplayData1[1], (byte)Ra, (byte)Ga, (byte)Ba);
+
+                SetTextBlock(Data1_4BTexTitle, DisplayTitle2, (byte)Rb, (byte)Gb, (byte)Bb);
+                SetTextBlock(Data1_4BTexData, DisplayData2[0], (byte)Rb, (byte)Gb, (byte)Bb);
+                SetTextBlock(Data1_4BTexDataUnit, DisplayData2[1], (byte)Rb, (byte)Gb, (byte)Bb);
+
+                SetTextBlock(Data1_4CTexTitle, DisplayTitle3, (byte)Rc, (byte)Gc, (byte)Bc);
+                SetTextBlock(Data1_4CTexData, DisplayData3[0], (byte)Rc, (byte)Gc, (byte)Bc);
+                SetTextBlock(Data1_4CTexDataUnit, DisplayData3[1], (byte)Rc, (byte)Gc, (byte)Bc);
+
+                SetTextBlock(Data1_4DTexTitle, DisplayTitle4, (byte)Rd, (byte)Gd, (byte)Bd);
+                SetTextBlock(Data1_4DTexData, DisplayData4[0], (byte)Rd, (byte)Gd, (byte)Bd);
+                SetTextBlock(Data1_4DTexDataUnit, DisplayData4[1], (byte)Rd, (byte)Gd, (byte)Bd);
+
+                DTitA = DisplayTitle1;
+                DDatA = DisplayData1[0];
+                DUitA = DisplayData1[1];
+
+                DTitB = DisplayTitle2;
+                DDatB = DisplayData2[0];
+                DUitB = DisplayData2[1];
+
+                DTitC = DisplayTitle3;
+                DDatC = DisplayData3[0];
+                DUitC = DisplayData3[1];
+
+                DTitD = DisplayTitle4;
+                DDatD = DisplayData4[0];
+                DUitD = DisplayData4[1];
+
+            }
+
+            UpdateInfoData_btn();
+        }
+
+        private void ImgAddFile() { }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            // The button's Tag holds the background number. A null Tag converts to 0.
+            int R_No = Convert.ToInt32(((System.Windows.Controls.Button)sender).Tag);
+            SetBkAPI(R_No);
+        }
+
+        // Method to add MyLCDPlayData
+        public void AddMyLCDPlayData(long processSN, string fileName)
+        {
+            // sendTime is in Unix milliseconds so the callback can subtract it directly.
+            var newData = new MyLCDPlayData
+            {
+                processSN = processSN,
+                fileName = fileName,
+                sendTime = DateTimeOffset.Now.ToUnixTimeMilliseconds() // Convert to Unix timestamp in milliseconds
+            };
+            MyLCDPlayDataList.Add(newData);
+
+            // Output the added data to the console
+            Console.WriteLine($"ZEUS CAST: Added: ProcessSN={newData.processSN}, FileName={newData.fileName}, SendTime={newData.sendTime}");
+        }
+
+        // Method to process a command using cmdSN
+        public void ProcessLCDPlayCallback(long cmdSN)
+        {
+            // Calculate current Unix timestamp in milliseconds
+            long currentTimestamp = DateTimeOffset.Now.ToUnixTimeMilliseconds();
+
+            // Find the corresponding MyLCDPlayData based on cmdSN
+            var item = MyLCDPlayDataList.FirstOrDefault(data => data.processSN == cmdSN);
+            // A processSN of 0 counts as no match, so 0 cannot serve as a real command number and
+            // such a callback does nothing.
+            if(item.processSN != 0)
+            {
+                // Calculate the elapsed time
+                long elapsedTime = currentTimestamp - item.sendTime;
+                // Elapsed time is the callback time minus the send time, so a send at 1,000 and a
+                // callback at 1,450 logs 450.
+                Console.WriteLine($"ZEUS CAST: Elapsed Time for ProcessSN={item.processSN}: {elapsedTime} milliseconds");
+
+                // Perform actions based on the processed data (if needed)
+                PerformActions(item);
+
+                // Remove the processed item from the list
+                MyLCDPlayDataList.Remove(item);
+
+                // Remove items older than 1 minute
+                foreach (var data in MyLCDPlayDataList.Where(data => (currentTimestamp - data.sendTime) > 60000).ToList())
+                {
+                    Console.WriteLine($"ZEUS CAST: Removing outdated data: ProcessSN={data.processSN}, FileName={data.fileName}, SendTime={data.sendTime}");
+                }
+
+                // Entries older than 60000 ms (one minute) are dropped; one sent at 1,000 and
+                // checked at 62,000 is 61,000 ms old and goes. This pruning only runs when a
+                // matching callback arrives, so stale entries stay until then.
+                MyLCDPlayDataList.RemoveAll(data => (currentTimestamp - data.sendTime) > 60000);
+            }
+        }
+
+        private void PerformActions(MyLCDPlayData data)
+        {
+            string filePath = data.fileName;
+            int width = nLCDDisplayWidth;
+            int height = nLCDDisplayHeight;
+
+            Console.WriteLine("ZEUS CAST: Processing "+ data.fileName);
+
+            // Anything that is not one of the four image extensions is treated as video, including
+            // a file with no extension.
+            string extension = System.IO.Path.GetExtension(data.fileName).ToLower();
+
+            // 如果是圖片格式
+            if (extension == ".jpg" || extension == ".jpeg" || extension == ".png" || extension == ".bmp")
+            {
+                byte[] resizedData = null;
+                // Method 0 resizes with a black fill colour; any other value resizes and crops to
+                // the panel size.
+                if (nCropMethod == 0)
+                {
+                    resizedData = GallaRo.SyraRexMedia.ResizeImage(filePath, width, height, false, System.Drawing.Color.Black);
+                }
+                else
+                {
+                    resizedData = GallaRo.SyraRexMedia.ResizeAndCropImage(filePath, width, height, false);
+                }
+                // The video is stopped and its source cleared before the picture is shown, so no
+                // frames keep playing underneath it.
+                backgroundMediaViewer.Stop(); // 停止MediaElement
+                backgroundMediaViewer.Source = null; // 清除Source
+                backgroundImage.Source = GallaRo.SyraRexMedia.GetImageFromByteArray(resizedData); // 使用backgroundImage顯示圖片
+            }
+            else 
+            {
+                // 如果不是圖片格式，則假設為影片格式
+                Uri videoUri = new Uri(filePath); // 使用Uri處理路徑
+                string staticImagePath = clearImagePath; // 靜態圖片
+                // backgroundImage sits above backgroundMediaViewer in the preview grid, so its
+                // source is replaced before the video starts. Otherwise the last picture would
+                // cover the video.
+                backgroundImage.Source = new BitmapImage(new Uri(staticImagePath, UriKind.RelativeOrAbsolute)); // 使用Uri加載靜態圖片
+                backgroundMediaViewer.Source = videoUri; // 使用Uri處理影片路徑
+                backgroundMediaViewer.MediaEnded += backgroundMediaElement_MediaEnded; // 添加事件處理程序
+                backgroundMediaViewer.Play(); // 播放影片
+            }
+
+            // Only the first non-null LCD window gets its clock position reset.
+            if (boreasLCDMain != null)
+            {
+                boreasLCDMain.ResetClockPosition(255);
+            }else if (chioneLCDMain != null)
+            {
+                chioneLCDMain.ResetClockPosition(255);
+            }
+            else if (auraLCDMain != null)
+            {
+                auraLCDMain.ResetClockPosition(255);
+            }
+        }
+
+
+        public void BkListIsChecked(string s)
+        {
+            // The previous selection is unchecked before the lists are scanned.
+            if (radioButtonOd != null)
+            {
+                RadioButtonChecke(radioButtonOd, 1);
+            }
+
+            foreach (var child in UniformGrid_Img.Children)
+            {
+                if (child is RadioButton radioButton)
+                {
+                    if (radioButton.Tag != null)
+                    {
+                        // Picture entries match on the trimmed path, ignoring case.
+                        if (radioButton.Tag.ToString().Trim().Equals(s.Trim(), StringComparison.OrdinalIgnoreCase))
+                        {
+                            Console.WriteLine(string.Format("UniformGrid_Img {0} same as(1)", radioButton.Tag)); RadioButtonChecke(radioButton, 2);
+                        }
+                        else if (radioButton.Tag.ToString().Equals(s, StringComparison.OrdinalIgnoreCase))
+                        {
+                            Console.WriteLine(string.Format("UniformGrid_Img {0} same as(2)", radioButton.Tag)); RadioButtonChecke(radioButton, 2);
+                        }
+                        else
+                        {
+                            RadioButtonChecke(radioButton, 1);
+                        }
+                    }
+                }
+            }
+
+            foreach (var child in UniformGrid_Mp4.Children)
+            {
+                if (child is RadioButton radioButton)
+                {
+                    Console.WriteLine(radioButton.Tag);
+
+                    if (radioButton.Tag != null)
+                    {
+                        Console.WriteLine(string.Format("UniformGrid_Mp4 {0}", radioButton.Tag));
+
+                        // Video entries match on the trimmed path, ignoring case.
+                        if (radioButton.Tag.ToString().Trim().Equals(s.Trim(), StringComparison.OrdinalIgnoreCase))
+                        {
+                            RadioButtonChecke(radioButton, 2);
+                        }
+                        else
+                        {
+                            RadioButtonChecke(radioButton, 1);
+                        }
+                    }
+                }
+                
+            }
+
+
+        }
+
+
+
+
+
+
+        private void Button_Click_1(object sender, RoutedEventArgs e)
+        {
+            string filePath = @"H:\visual studio c#\2024\ZEUS_CAST(240819)\ZEUS CAST\ZEUS CAST\bin\Debug\ChioneLCD\image\Default_wallpaper01.jpg";
+            BkListIsChecked(filePath);
+        }
+    }
+}

@@ -1,4 +1,3 @@
-using ZEUS_CAST.Properties;
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;

@@ -1,4 +1,3 @@
-using ZEUS_CAST.Properties;
 using System;
 using System.Windows.Interop;
 using System.Runtime.InteropServices;

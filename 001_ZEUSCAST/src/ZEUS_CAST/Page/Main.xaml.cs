@@ -1,6 +1,5 @@
 using GallaRo;
 using LibVLCSharp.Shared;
-using cTool.Class;
 using System;
 using System.Runtime.InteropServices;
 using ZEUS_CAST.Class;
@@ -11,7 +10,6 @@ using ZEUS_CAST.Page.Home;
 using ZEUS_CAST.Page.Setting;
 using ZEUS_CAST.Themes;
 using ZEUS_CAST.Usb;
-using static ZEUS_CAST.Device.CPUID;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -276,6 +274,7 @@ namespace ZEUS_CAST.Page
 
             // These static subscriptions are removed in OnClosed.
             Microsoft.Win32.SystemEvents.SessionEnding += OnSessionEnding;
+            Microsoft.Win32.SystemEvents.SessionEnded += OnSessionEnded;
             Microsoft.Win32.SystemEvents.SessionSwitch += OnSessionSwitch;
 
             //
@@ -2056,6 +2055,7 @@ namespace ZEUS_CAST.Page
 
                     if (lChioneLCDMain == null)
                     {
+                        hIDB53D = new GASerialControl.SerialMessenger(pid);
                         lChioneLCDMain = new ChioneLCDDisplay.ChioneLCDMain(hIDB53D, this);
                     }
                     else
@@ -2074,6 +2074,7 @@ namespace ZEUS_CAST.Page
 
                     if (lBoreasLCDMain == null)
                     {
+                        hIDB53B = new GASerialControl.SerialMessenger(pid);
                         lBoreasLCDMain = new BoreasLCDDisplay.BoreasLCDMain(hIDB53B, this);
                     }
                     else
@@ -2093,6 +2094,7 @@ namespace ZEUS_CAST.Page
 
                     if (lAuraLCDMain == null)
                     {
+                        hIDB547 = new GASerialControl.SerialMessenger(pid);
                         lAuraLCDMain = new AuraLCDDisplay.AuraLCDMain(hIDB547, this);
                     }
                     else
@@ -2381,6 +2383,7 @@ namespace ZEUS_CAST.Page
             // SystemEvents events are static and hold a reference to this window. They must be
             // removed on close, or the handlers keep the window alive and keep firing.
             Microsoft.Win32.SystemEvents.SessionEnding -= OnSessionEnding;
+            Microsoft.Win32.SystemEvents.SessionEnded -= OnSessionEnded;
             Microsoft.Win32.SystemEvents.SessionSwitch -= OnSessionSwitch;
         }
 

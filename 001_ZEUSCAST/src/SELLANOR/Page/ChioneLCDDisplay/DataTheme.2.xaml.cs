@@ -18,10 +18,9 @@ using Newtonsoft.Json.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Management;
-using SELLANOR;
 using System.Diagnostics.Eventing.Reader;
 
-namespace SELLANOR.Page.ChioneLCDDisplay
+namespace ZEUS_CAST.Page.ChioneLCDDisplay
 {
     public partial class DataTheme : System.Windows.Controls.UserControl
     {

@@ -10,9 +10,9 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using GASerialControl;
-using SELLANOR.Lang;
-using SELLANOR.Themes;
-namespace SELLANOR.Page.ChioneLCDDisplay
+using ZEUS_CAST.Lang;
+using ZEUS_CAST.Themes;
+namespace ZEUS_CAST.Page.ChioneLCDDisplay
 {
     /// <summary>
     /// DataTheme.xaml 的互動邏輯
@@ -23,7 +23,7 @@ namespace SELLANOR.Page.ChioneLCDDisplay
         /// Builds a thumbnail no larger than maxDimension on either side, stores it in
         /// imageCacheItem, then updates the tile whose Tag equals filePath, as set in BkUi.
         /// </summary>
-        private void LoadImageFile0(string filePath, ImageData imageCacheItem, int maxDimension = 100)
+        private void LoadImageFile(string filePath, ImageData imageCacheItem, int maxDimension = 100)
         {
             try
             {
@@ -307,7 +307,7 @@ namespace SELLANOR.Page.ChioneLCDDisplay
 
             // 設置 RadioButton 的 Content 為此 Grid
             radioButton.Content = grid;
-            // A new RadioButton has no ToolTip, so this always sets the file name. LoadImageFile0
+            // A new RadioButton has no ToolTip, so this always sets the file name. LoadImageFile
             // later replaces it with the name and dimensions.
             if (string.IsNullOrEmpty(radioButton.ToolTip?.ToString()))
             {
@@ -343,9 +343,9 @@ namespace SELLANOR.Page.ChioneLCDDisplay
             {
                 // The previous tile is unlocked before the new one is locked. If both are the same
                 // tile, it ends up locked.
-                S(radioButtonOd, 1);
+                RadioButtonChecke(radioButtonOd, 1);
             }             
-            S(radioButtonNw, 2);
+            RadioButtonChecke(radioButtonNw, 2);
             radioButtonOd = radioButtonNw;
             string s= radioButtonOd.Tag.ToString();
             Console.WriteLine("radioButtonOd "+s);
@@ -373,7 +373,7 @@ namespace SELLANOR.Page.ChioneLCDDisplay
         /// paths containing "Default". i 2 locks the tile. R.Content must be the Grid from BkUi;
         /// any other content throws at the cast.
         /// </summary>
-        public void S(RadioButton R,int i)
+        public void RadioButtonChecke(RadioButton R,int i)
         {
             bool s = !(R.Tag.ToString().IndexOf("Default") == -1);
             Grid? Gr;

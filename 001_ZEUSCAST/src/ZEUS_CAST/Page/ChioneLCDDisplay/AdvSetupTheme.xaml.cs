@@ -16,7 +16,6 @@ using Newtonsoft.Json;
 using ZEUS_CAST.Page.AuraLCDDisplay;
 using ZEUS_CAST.Page.BoreasLCDDisplay;
 using static GallaRo.GAFWupdate;
-using MediaInfo = GallaRo.MediaInfo;
 
 namespace ZEUS_CAST.Page.ChioneLCDDisplay
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
-using ZEUS_CAST.Utils;
 
 namespace ZEUS_CAST.Page.ChioneLCDDisplay
 {

@@ -8,9 +8,6 @@ using System.Windows;
 
 using GallaRo;
 using static CHIONE_CAST_LITE.Note.User;
-using static GallaRo.CPU;
-using static GallaRo.GPU;
-using static GallaRo.RPM;
 
 namespace ZEUS_CAST.Page.ChioneVA
 {

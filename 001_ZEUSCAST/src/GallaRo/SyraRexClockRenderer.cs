@@ -176,8 +176,8 @@ namespace GallaRo
             PointF[] points = new PointF[6]; // Six points: extended base, tip and back to the base
 
             // Calculate perpendicular width offsets
-            float cos = (float)Math.Sin(angle);
-            float sin = (float)Math.Cos(angle);
+            float cos = (float)Math.Cos(angle);
+            float sin = (float)Math.Sin(angle);
 
             // Fixed end point, but different widths at start
             PointF endPoint = new PointF(width + (float)(length * Math.Cos(angle)), height + (float)(length * Math.Sin(angle)));

@@ -186,8 +186,8 @@ namespace GallaRo
             PointF[] points = new PointF[4]; // Four points: base left, base right, tip right, tip left
 
             // Calculate perpendicular width offsets
-            float cos = (float)Math.Sin(angle);
-            float sin = (float)Math.Cos(angle);
+            float cos = (float)Math.Cos(angle);
+            float sin = (float)Math.Sin(angle);
 
             // Base (wider end)
             points[0] = new PointF(width - sin * startWidth, height + cos * startWidth); // Left base
@@ -220,8 +220,8 @@ namespace GallaRo
             PointF[] points = new PointF[6]; // Six points: extended base, tip and back to the base
 
             // Calculate perpendicular width offsets
-            float cos = (float)Math.Sin(angle);
-            float sin = (float)Math.Cos(angle);
+            float cos = (float)Math.Cos(angle);
+            float sin = (float)Math.Sin(angle);
 
             // Fixed end point, but different widths at start
             PointF endPoint = new PointF(width + (float)(length * Math.Cos(angle)), height + (float)(length * Math.Sin(angle)));

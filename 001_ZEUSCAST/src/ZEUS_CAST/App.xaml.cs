@@ -10,6 +10,7 @@ namespace ZEUS_CAST
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            ZEUS_CAST.Page.Setting.SettingMain.LoadLanguage(); // the saved language, before Main exists
         }
     }
 }

@@ -2114,6 +2114,7 @@ namespace ZEUS_CAST.Page
 
                     if (lHeliosP2Main == null)
                     {
+                        hIDB540 = new GASerialControl_HeliosP2.HeliosSerial();
                         lHeliosP2Main = new HeliosP2.HeliosP2Main(hIDB540, this);
                     }
                     break;

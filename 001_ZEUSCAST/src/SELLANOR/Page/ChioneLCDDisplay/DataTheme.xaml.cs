@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using GASerialControl;
+using static GallaRo.HidTool;
 using ZEUS_CAST.Lang;
 using ZEUS_CAST.Themes;
 namespace ZEUS_CAST.Page.ChioneLCDDisplay
@@ -335,7 +336,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// </summary>
         private void Button_Click_Apply(object sender, RoutedEventArgs e)
         {
-            if(radioButtonNw == null)
+            if(radioButtonNw?.Tag == null)
             {
                 return;
             }
@@ -348,6 +349,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             RadioButtonChecke(radioButtonNw, 2);
             radioButtonOd = radioButtonNw;
             string s= radioButtonOd.Tag.ToString();
+            UsrBackPath = s;
             Console.WriteLine("radioButtonOd "+s);
             PlayBGFile(s, nLCDDisplayWidth, nLCDDisplayHeight);
             int i;
@@ -382,6 +384,9 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             if(Gr.Children.Count <= 1) { return; }
             RadioButton R_Del;
             R_Del = (RadioButton)Gr.Children[1];
+            // The tile's own delete handler is off while it is locked and back on when unlocked.
+            RoutedEventHandler delete = UniformGrid_Img.Children.Contains(R) ? new RoutedEventHandler(RadioButton_Click_DeleteImg) : RadioButton_Click_DeleteMp4;
+            R_Del.Click -= delete;
             if (i==1& !s)
             {
                 R.IsChecked = false;
@@ -395,16 +400,10 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             if (i == 2)
             {
                 R_Del.Style = (Style)FindResource("RadioButton-LCD-LISTImageLock");
-                // Removes the delete handler that matches BkInt, the type of the tile clicked
-                // last.
-                if (BkInt == 1)
-                {
-                    R_Del.Click -= RadioButton_Click_DeleteImg;
-                }
-                if (BkInt == 2)
-                {
-                    R_Del.Click -= RadioButton_Click_DeleteMp4;
-                }
+            }
+            else
+            {
+                R_Del.Click += delete;
             }
         }
         

@@ -6,11 +6,11 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using ZEUS_CAST.Chione_MainWindow;
 
 namespace ZEUS_CAST.Page.ChioneLCDDisplay
 {
@@ -101,6 +101,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             for (int n = 0; n < 9; n++)
             {
                 Button bkButton = new Button();
+                bkButton.Tag = n;
                 bkButton.Click += Button_Click;
                 TestStackPanel.Children.Add(bkButton);
             }
@@ -145,10 +146,6 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             preview.Children.Add(Data4_4);
 
             Data1_4 = new Grid();
-            Data1_4.RowDefinitions.Add(new RowDefinition());
-            Data1_4.RowDefinitions.Add(new RowDefinition());
-            Data1_4.ColumnDefinitions.Add(new ColumnDefinition());
-            Data1_4.ColumnDefinitions.Add(new ColumnDefinition());
             B1_Data1_4A = BuildQuarter(0, 0, out GridFrameLCD_1_4A, out B2_Data1_4A, out Data1_4ATexTitle, out Data1_4ATexData, out Data1_4ATexDataUnit);
             B1_Data1_4B = BuildQuarter(0, 1, out GridFrameLCD_1_4B, out B2_Data1_4B, out Data1_4BTexTitle, out Data1_4BTexData, out Data1_4BTexDataUnit);
             B1_Data1_4C = BuildQuarter(1, 0, out GridFrameLCD_1_4C, out B2_Data1_4C, out Data1_4CTexTitle, out Data1_4CTexData, out Data1_4CTexDataUnit);
@@ -256,19 +253,19 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             tabControl.Items.Add(TabItem2);
 
             // 亮度與旋轉
-            Border brightBorder = new Border();
+            Border brightBorder = new Border { Tag = 0 };
             brightBorder.MouseDown += Border_MouseDownBrightness_Rotation;
             TextBright = new TextBlock();
             brightBorder.Child = TextBright;
             borderPanel.Children.Add(brightBorder);
 
-            Border rotationBorder = new Border();
+            Border rotationBorder = new Border { Tag = 1 };
             rotationBorder.MouseDown += Border_MouseDownBrightness_Rotation;
             TextRotation = new TextBlock();
             rotationBorder.Child = TextRotation;
             borderPanel.Children.Add(rotationBorder);
 
-            Border thirdBorder = new Border();
+            Border thirdBorder = new Border { Tag = 2 };
             thirdBorder.MouseDown += Border_MouseDownBrightness_Rotation;
             borderPanel.Children.Add(thirdBorder);
 
@@ -281,8 +278,8 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
         /// <summary>
         /// Builds one quarter cell and adds it to Data1_4 itself, so the caller must not add it
-        /// again. Data1_4 must already exist with two rows and two columns, or row and column 1
-        /// have nowhere to go.
+        /// again. Data1_4 has a single cell, so row and column fall into it, and StartTheme places
+        /// each quarter by its margins.
         /// </summary>
         private Grid BuildQuarter(int row, int column, out Grid frame, out Grid inner, out TextBlock title, out TextBlock data, out TextBlock unit)
         {
@@ -313,6 +310,215 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
             Data1_4.Children.Add(outer);
             return outer;
+        }
+
+        /// <summary>
+        /// A click on the single panel picks panel A for editing.
+        /// </summary>
+        private void MouseDown_GridFrameLCD_4_4(object sender, MouseButtonEventArgs e)
+        {
+            EditSlot(1);
+        }
+
+        /// <summary>
+        /// A click on a quarter picks its panel (A to D) for editing.
+        /// </summary>
+        private void MouseDown_GridFrameLCD_1_4(object sender, MouseButtonEventArgs e)
+        {
+            if (sender == B1_Data1_4B) EditSlot(2);
+            else if (sender == B1_Data1_4C) EditSlot(3);
+            else if (sender == B1_Data1_4D) EditSlot(4);
+            else EditSlot(1);
+        }
+
+        /// <summary>
+        /// Opens the readings tab with the panel's saved reading, title and colour. Nothing happens
+        /// before the settings are loaded (no hardware monitor).
+        /// </summary>
+        private void EditSlot(int slot)
+        {
+            if (usrDataSs == null)
+            {
+                return;
+            }
+            nInforSlot = slot;
+            TabItem1.IsSelected = true;
+            SetInforNo(SlotData(slot));
+        }
+
+        private UsrData SlotData(int slot)
+        {
+            switch (slot)
+            {
+                case 2: return usrDataSs.usrDataB;
+                case 3: return usrDataSs.usrDataC;
+                case 4: return usrDataSs.usrDataD;
+                default: return usrDataSs.usrDataA;
+            }
+        }
+
+        /// <summary>
+        /// A tab header is clicked: 1 the readings, 2 the backgrounds. Opening the backgrounds marks
+        /// the applied one again.
+        /// </summary>
+        private void TabItem_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            tabItem = (TabItem)sender;
+            page = tabItem == TabItem2 ? 2 : 1;
+            if (page == 2)
+            {
+                BkListIsChecked(UsrBackPath);
+            }
+        }
+
+        /// <summary>
+        /// Keeps a click on a tab from reaching the window, which would start moving it.
+        /// </summary>
+        private void TabItem_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// A reading is picked in the list (Tag is Infor.No); the title box takes its caption.
+        /// </summary>
+        private void RadioButton_ClickInfor(object sender, RoutedEventArgs e)
+        {
+            // The first button of InitializeComponent has no Tag until the list is built.
+            if (!(((RadioButton)sender).Tag is int no) || no >= InformationUi_List.Count)
+            {
+                return;
+            }
+            InformationUi_List_No = no;
+            TextBox_Infor.Text = InformationUi_List[no].UiText;
+        }
+
+        /// <summary>
+        /// The hue slider: its whole range is one turn of the colour wheel at full brightness. It
+        /// sets the R, G and B sliders, then shows the colour once.
+        /// </summary>
+        private void Slider_Color3_H_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            Slider slider = (Slider)sender;
+            InforColorH = (e.NewValue - slider.Minimum) / (slider.Maximum - slider.Minimum) * 360.0;
+            double Channel(int n)
+            {
+                double k = (n + InforColorH / 60.0) % 6.0;
+                return Math.Round(255.0 * (1.0 - Math.Max(0.0, Math.Min(Math.Min(k, 4.0 - k), 1.0))));
+            }
+            SliderLockBool = true;
+            SliderInfor_R.Value = Channel(5);
+            SliderInfor_G.Value = Channel(3);
+            SliderInfor_B.Value = Channel(1);
+            SliderLockBool = false;
+            ShowInforColor();
+        }
+
+        private void SliderInfor_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            InforColorR = (byte)SliderInfor_R.Value;
+            InforColorG = (byte)SliderInfor_G.Value;
+            InforColorB = (byte)SliderInfor_B.Value;
+            if (!SliderLockBool)
+            {
+                ShowInforColor();
+            }
+        }
+
+        private void ShowInforColor()
+        {
+            TextBoxInfor_R.Text = InforColorR.ToString();
+            TextBoxInfor_G.Text = InforColorG.ToString();
+            TextBoxInfor_B.Text = InforColorB.ToString();
+            RectangleInfor_RGB.Fill = new SolidColorBrush(Color.FromRgb(InforColorR, InforColorG, InforColorB));
+        }
+
+        /// <summary>
+        /// Save: the picked reading, the title and the colour go into the edited panel, and the
+        /// settings file is written. The list shows the new title from the next pass on.
+        /// </summary>
+        private void Button_MouseDownInfor(object sender, RoutedEventArgs e)
+        {
+            if (usrDataSs == null || InformationUi_List_No >= InformationUi_List.Count)
+            {
+                return;
+            }
+            Infor infor = InformationUi_List[InformationUi_List_No];
+            UsrData usrData = SlotData(nInforSlot);
+            usrData.InforDEVICE = infor.Devices;
+            usrData.InforSENSOR = infor.Sensors;
+            usrData.InforName = infor.DriveName;
+            usrData.Title = TextBox_Infor.Text;
+            usrData.R = (byte)SliderInfor_R.Value;
+            usrData.G = (byte)SliderInfor_G.Value;
+            usrData.B = (byte)SliderInfor_B.Value;
+            SetUserNote(DataTheme_No);
+            bool_UpdateUiWithLocalizedStrings = true;
+        }
+
+        /// <summary>
+        /// Adds a picture or clip of up to MaxFileSize: it is copied into the model's image\ or
+        /// video\ folder and listed. The folder it came from is offered next time.
+        /// </summary>
+        private void Button_Click_Add(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.Filter = DialogOpenFile_Image;
+            dialog.InitialDirectory = Directory.Exists(strImageVideoFolder) ? strImageVideoFolder : MyPictures;
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
+            string file = dialog.FileName;
+            if (new FileInfo(file).Length > MaxFileSize)
+            {
+                MessageBox.Show("The file is larger than " + MaxFileSize / (1024 * 1024) + " MB.", "ZEUS CAST");
+                return;
+            }
+            strImageVideoFolder = System.IO.Path.GetDirectoryName(file);
+            settingsManager.SetStringValue("ImageVideoFolder", strImageVideoFolder);
+
+            bool picture = IsPicture(file);
+            string target = UsrPath + (picture ? "image\\" : "video\\") + System.IO.Path.GetFileName(file);
+            try
+            {
+                File.Copy(file, target, true);
+            }
+            catch (IOException ex)
+            {
+                // The same file, or a clip that is playing now.
+                MessageBox.Show(ex.Message, "ZEUS CAST");
+                return;
+            }
+            if (picture)
+            {
+                imageCache.TryRemove(target, out _);
+                FindPage_Img();
+                TabItem_BkImg.IsSelected = true;
+            }
+            else
+            {
+                VideoCache().Remove(target);
+                FindPage_Mp4();
+                TabItem_BkMp4.IsSelected = true;
+            }
+        }
+
+        /// <summary>
+        /// The three bottom borders: Tag 0 brightness, 1 rotation, 2 settings.
+        /// </summary>
+        private void Border_MouseDownBrightness_Rotation(object sender, MouseButtonEventArgs e)
+        {
+            SetOpen_Brightness_Rotation(Convert.ToInt32(((Border)sender).Tag));
+        }
+
+        /// <summary>
+        /// The background clip of the preview plays in a loop.
+        /// </summary>
+        private void backgroundMediaElement_MediaEnded(object sender, RoutedEventArgs e)
+        {
+            backgroundMediaViewer.Position = TimeSpan.Zero;
+            backgroundMediaViewer.Play();
         }
 
         /// <summary>
@@ -630,6 +836,82 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             UpdateInfoData_btn();
         }
 
+        /// <summary>
+        /// The reading of the Infor entry that usrData names, as {value, unit}; two empty strings for
+        /// None or before the first reading. A GPU or fan whose name is not found (new settings have
+        /// none) gives the first one, as SetInforNo picks it.
+        /// </summary>
+        private string[] GetDisplayData(UsrData usrData)
+        {
+            string value = "";
+            string unit = usrData.InforSENSOR == 32 ? "%" : "°C";
+            switch (usrData.InforDEVICE)
+            {
+                case 4:
+                    value = usrData.InforSENSOR == 32 ? CpuUti : CpuTem;
+                    break;
+                case 20:
+                    int gpu = Math.Max(0, Array.IndexOf(new[] { GpuName1, GpuName2, GpuName3 }, usrData.InforName));
+                    value = usrData.InforSENSOR == 32 ? new[] { GpuUti1, GpuUti2, GpuUti3 }[gpu] : new[] { GpuTem1, GpuTem2, GpuTem3 }[gpu];
+                    break;
+                case 400:
+                    value = usrData.InforSENSOR == 32 ? MbUti : MbTem;
+                    break;
+                case 1:
+                case 2:
+                    List<string> names = usrData.InforDEVICE == 1 ? FanName : FanNamePWM;
+                    List<string> values = usrData.InforDEVICE == 1 ? FanValue : FanValuePWM;
+                    int fan = Math.Max(0, names.IndexOf(usrData.InforName));
+                    value = fan < values.Count ? values[fan] : "";
+                    unit = usrData.InforDEVICE == 1 ? "RPM" : "%";
+                    break;
+            }
+            if (string.IsNullOrEmpty(value))
+            {
+                return new[] { "", "" };
+            }
+            return new[] { value, unit };
+        }
+
+        /// <summary>
+        /// After each sensor pass: sends the panels of the layout (A; A and C; A, C and D) to the
+        /// LCD's data slots 1, 3 and 4, and shows each reading beside its name in the list.
+        /// </summary>
+        private void UpdateInfoData_btn()
+        {
+            SendInfoSlot(1, DTitA, DDatA, DUitA, Ra, Ga, Ba);
+            if (DataTheme_No > 1)
+            {
+                SendInfoSlot(3, DTitC, DDatC, DUitC, Rc, Gc, Bc);
+            }
+            if (DataTheme_No > 2)
+            {
+                SendInfoSlot(4, DTitD, DDatD, DUitD, Rd, Gd, Bd);
+            }
+
+            foreach (UIElement child in UniformGridCpuId_Data.Children)
+            {
+                if (child is RadioButton radioButton && radioButton.Tag is int no && no > 0 && no < InformationUi_List.Count)
+                {
+                    Infor infor = InformationUi_List[no];
+                    string[] data = GetDisplayData(new UsrData { InforDEVICE = infor.Devices, InforSENSOR = infor.Sensors, InforName = infor.DriveName });
+                    radioButton.Content = (infor.UiName + "  " + data[0] + " " + data[1]).TrimEnd();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sends one data slot, unless the LCD already shows the same.
+        /// </summary>
+        private void SendInfoSlot(int slot, string title, string value, string unit, byte r, byte g, byte b)
+        {
+            string shown = string.Join("\t", title, value, unit, r, g, b);
+            if (shown != strInfoSent[slot] && _messenger.SendInfoData(slot, title, value, unit, r, g, b) > 0)
+            {
+                strInfoSent[slot] = shown;
+            }
+        }
+
         private void ImgAddFile() { }
 
         private void Button_Click(object sender, RoutedEventArgs e)
@@ -637,6 +919,22 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             // The button's Tag holds the background number. A null Tag converts to 0.
             int R_No = Convert.ToInt32(((System.Windows.Controls.Button)sender).Tag);
             SetBkAPI(R_No);
+        }
+
+        /// <summary>
+        /// Preset button n applies the n-th background of the lists, pictures first, then clips.
+        /// </summary>
+        private void SetBkAPI(int n)
+        {
+            ApiNo = n;
+            List<UIElement> tiles = UniformGrid_Img.Children.Cast<UIElement>().Concat(UniformGrid_Mp4.Children.Cast<UIElement>()).ToList();
+            if (n < 0 || n >= tiles.Count || !(tiles[n] is RadioButton tile) || tile.Tag == null)
+            {
+                return;
+            }
+            BkInt = UniformGrid_Img.Children.Contains(tile) ? 1 : 2;
+            radioButtonNw = tile;
+            Button_Click_Apply(null, null);
         }
 
         // Method to add MyLCDPlayData
@@ -738,11 +1036,11 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 backgroundMediaViewer.Play(); // 播放影片
             }
 
-            // Only the first non-null LCD window gets its clock position reset.
-            if (boreasLCDMain != null)
+            // The LCD window of this model (screenSize) gets its clock position reset.
+            if (screenSize == 2 && boreasLCDMain != null)
             {
                 boreasLCDMain.ResetClockPosition(255);
-            }else if (chioneLCDMain != null)
+            }else if (screenSize != 3 && chioneLCDMain != null)
             {
                 chioneLCDMain.ResetClockPosition(255);
             }
@@ -814,6 +1112,144 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
 
 
+
+        private static readonly string[] PictureExtensions = { ".jpg", ".jpeg", ".png", ".bmp" };
+        private static readonly string[] VideoExtensions = { ".mp4", ".mov", ".avi", ".gif" };
+
+        /// <summary>
+        /// The extensions that PerformActions shows as a picture; any other file plays as a clip.
+        /// </summary>
+        private static bool IsPicture(string file)
+        {
+            return PictureExtensions.Contains(System.IO.Path.GetExtension(file).ToLower());
+        }
+
+        /// <summary>
+        /// Lists the pictures of the model's image\ folder as tiles; their thumbnails are made in the
+        /// background and kept in imageCache.
+        /// </summary>
+        private void FindPage_Img()
+        {
+            imageFiles = Directory.GetFiles(UsrPath + "image\\").Where(IsPicture).OrderBy(f => f).ToArray();
+            UniformGrid_Img.Children.Clear();
+            foreach (string file in imageFiles)
+            {
+                Image image = new Image();
+                BkUi(UniformGrid_Img, image, 1, file);
+                ImageData imageData = imageCache.GetOrAdd(file, f => new ImageData());
+                if (imageData.IsDataLoaded)
+                {
+                    image.Source = imageData.Thumbnail;
+                }
+                else
+                {
+                    _ = CreateNewLCDThumnail(file);
+                }
+            }
+            // Locks the applied background's tile, whose delete BkUi left on.
+            BkListIsChecked(UsrBackPath);
+        }
+
+        /// <summary>
+        /// Lists the clips of the model's video\ folder as tiles; their data is kept in the LCD
+        /// main's _LcdUIVideoCache.
+        /// </summary>
+        private void FindPage_Mp4()
+        {
+            mp4Files = Directory.GetFiles(UsrPath + "video\\").Where(f => VideoExtensions.Contains(System.IO.Path.GetExtension(f).ToLower())).OrderBy(f => f).ToArray();
+            UniformGrid_Mp4.Children.Clear();
+            IDictionary<string, VideoData> cache = VideoCache();
+            foreach (string file in mp4Files)
+            {
+                Image image = new Image();
+                BkUi(UniformGrid_Mp4, image, 2, file);
+                if (!cache.TryGetValue(file, out VideoData videoData))
+                {
+                    videoData = new VideoData();
+                    cache[file] = videoData;
+                }
+                if (videoData.IsDataLoaded)
+                {
+                    image.Source = videoData.Thumbnail;
+                }
+                else
+                {
+                    LoadVideosFile(file, videoData, 100);
+                }
+            }
+            BkListIsChecked(UsrBackPath);
+        }
+
+        private IDictionary<string, VideoData> VideoCache()
+        {
+            if (screenSize == 2)
+            {
+                return boreasLCDMain._LcdUIVideoCache;
+            }
+            if (screenSize == 3)
+            {
+                return auraLCDMain._LcdUIVideoCache;
+            }
+            return chioneLCDMain._LcdUIVideoCache;
+        }
+
+        /// <summary>
+        /// Reads a clip's frame size and length, and its frame at one second (the first frame of a
+        /// shorter clip) as a thumbnail of at most maxDimension a side, then shows it on the clip's
+        /// tile. The player loads on its own; this returns at once.
+        /// </summary>
+        private void LoadVideosFile(string filePath, VideoData videoCacheItem, int maxDimension)
+        {
+            MediaPlayer player = new MediaPlayer { IsMuted = true, ScrubbingEnabled = true };
+            player.MediaOpened += delegate
+            {
+                int width = Math.Max(1, player.NaturalVideoWidth);
+                int height = Math.Max(1, player.NaturalVideoHeight);
+                videoCacheItem.Dimensions = (width, height);
+                videoCacheItem.Duration = player.NaturalDuration.HasTimeSpan ? player.NaturalDuration.TimeSpan : TimeSpan.Zero;
+                player.Pause();
+                player.Position = videoCacheItem.Duration > TimeSpan.FromSeconds(1) ? TimeSpan.FromSeconds(1) : TimeSpan.Zero;
+
+                // The frame is drawn once the player has decoded it after the seek.
+                System.Windows.Threading.DispatcherTimer wait = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
+                wait.Tick += delegate
+                {
+                    wait.Stop();
+                    double scaleRatio = Math.Min((double)maxDimension / width, (double)maxDimension / height);
+                    int w = Math.Max(1, (int)(width * scaleRatio));
+                    int h = Math.Max(1, (int)(height * scaleRatio));
+                    DrawingVisual visual = new DrawingVisual();
+                    using (DrawingContext dc = visual.RenderOpen())
+                    {
+                        dc.DrawVideo(player, new Rect(0, 0, w, h));
+                    }
+                    RenderTargetBitmap frame = new RenderTargetBitmap(w, h, 96, 96, PixelFormats.Pbgra32);
+                    frame.Render(visual);
+                    frame.Freeze();
+                    player.Close();
+
+                    videoCacheItem.Thumbnail = frame;
+                    videoCacheItem.IsDataLoaded = true;
+                    RadioButton radioButton = UniformGrid_Mp4.Children.OfType<RadioButton>().FirstOrDefault(rb => rb.Tag as string == filePath);
+                    if (radioButton != null && radioButton.Content is Grid grid)
+                    {
+                        Image image = grid.Children.OfType<Image>().FirstOrDefault();
+                        if (image != null)
+                        {
+                            image.Source = frame;
+                        }
+                        radioButton.ToolTip = string.Format("Filename: {0}\nDimensions: {1}x{2}\nLength: {3:mm\\:ss}", System.IO.Path.GetFileName(filePath), width, height, videoCacheItem.Duration);
+                    }
+                };
+                wait.Start();
+            };
+            player.MediaFailed += delegate (object sender, ExceptionEventArgs e)
+            {
+                Console.WriteLine("DataTheme:LoadVideosFile(" + filePath + ") :Failed to load video: " + e.ErrorException.Message);
+                player.Close();
+            };
+            player.Open(new Uri(filePath));
+        }
 
 
         private void Button_Click_1(object sender, RoutedEventArgs e)

@@ -11,21 +11,14 @@ using System.Windows.Media;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using OpenHardwareMonitor.Hardware;
 
 using LibVLCSharp.Shared;
 
 using GASerialControl;
 using GallaRo;
-using ZEUS_CAST.Page.PumpControl;
-using Zeuscast_MQ2;
-using ZEUS_CAST.Feser_DAC.StakeControl;
-using ZEUS_CAST.Common;
+using static GallaRo.HidTool;
 using ZEUS_CAST.Lang;
-using GAMQTTDataModel;
 using Application = System.Windows.Application;
-using MediaDevices;
-using ZEUS_CAST.Display.Chiones;
 using System.Windows.Threading;
 
 namespace ZEUS_CAST.Page.ChioneLCDDisplay
@@ -150,6 +143,24 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
         private List<Infor> InformationUi_List = new List<Infor>();
         private bool bool_UpdateUiWithLocalizedStrings = true;
+
+        /// <summary>
+        /// What each panel A to D shows after a sensor pass: title, reading, unit and colour.
+        /// </summary>
+        private string DTitA = "", DDatA = "", DUitA = "";
+        private string DTitB = "", DDatB = "", DUitB = "";
+        private string DTitC = "", DDatC = "", DUitC = "";
+        private string DTitD = "", DDatD = "", DUitD = "";
+        private byte Ra, Ga, Ba, Rb, Gb, Bb, Rc, Gc, Bc, Rd, Gd, Bd;
+
+        /// <summary>
+        /// The panel being edited: 1 to 4 for A to D.
+        /// </summary>
+        private int nInforSlot = 1;
+        /// <summary>
+        /// What was last sent to the LCD's data slots 1 to 4, so an unchanged slot is not sent again.
+        /// </summary>
+        private string[] strInfoSent = new string[5];
 
         public DataTheme(GASerialControl.SerialMessenger messenger, int Style, int mode = 0)
         {
@@ -452,6 +463,61 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         {
             StopClock();
             backgroundMediaViewer.Stop();
+            // The next theme gets the LCD without this theme's readings on it.
+            SetLCD(0);
+        }
+
+        /// <summary>
+        /// Fills the background lists from the model's image\ and video\ folders.
+        /// </summary>
+        private void BackgroundInit()
+        {
+            FindPage_Img();
+            FindPage_Mp4();
+        }
+
+        /// <summary>
+        /// Hands the LCD's four data slots to this theme (code 411 from StartTheme) or frees them
+        /// (0 from StopTheme); the code is kept in LcdInfor. Either way the slots are cleared, so no
+        /// reading from another layout stays on the LCD, and the next pass sends each used slot.
+        /// </summary>
+        private void SetLCD(int code)
+        {
+            LcdInfor = code;
+            for (int slot = 1; slot <= 4; slot++)
+            {
+                _messenger.SendInfoData(slot, "", "", "", 0, 0, 0);
+                strInfoSent[slot] = null;
+            }
+        }
+
+        /// <summary>
+        /// Sends a background to the LCD and records it; the LCD's 989 answer for it then shows it in
+        /// the preview (PerformActions). A picture is sent at w x h, cut or letterboxed as the
+        /// preview shows it (nCropMethod); a clip is sent as it is. When the link takes nothing, the
+        /// preview is shown at once.
+        /// </summary>
+        private void PlayBGFile(string path, int w, int h)
+        {
+            string sendPath = path;
+            if (File.Exists(path) && IsPicture(path))
+            {
+                byte[] bytes = nCropMethod == 0
+                    ? SyraRexMedia.ResizeImage(path, w, h, false, System.Drawing.Color.Black)
+                    : SyraRexMedia.ResizeAndCropImage(path, w, h, false);
+                // A few rotating names, so a picture still waiting in the queue is not overwritten.
+                sendPath = Path.Combine(Path.GetTempPath(), string.Format("ZEUSCAST_LCD{0}_{1}.jpg", screenSize, nTotalSendCount++ % 4));
+                File.WriteAllBytes(sendPath, bytes);
+            }
+            long sn = _messenger.SendPlayFile(sendPath);
+            if (sn > 0)
+            {
+                AddMyLCDPlayData(sn, path);
+            }
+            else
+            {
+                PerformActions(new MyLCDPlayData { fileName = path });
+            }
         }
 
         private void isVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -492,6 +558,35 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                         break;
                 }
             }));
+        }
+
+        /// <summary>
+        /// Opens the model's brightness, rotation or settings step (i as the border Tags: 0, 1, 2;
+        /// 4 after a 989 or 991 answer). Each LCD main is fetched once from Application.Properties.
+        /// </summary>
+        private void SetOpen_Brightness_Rotation(int i)
+        {
+            switch (screenSize)
+            {
+                case 2:
+                    if (boreasLCDMain == null)
+                        boreasLCDMain = (ZEUS_CAST.Page.BoreasLCDDisplay.BoreasLCDMain)Application.Current.Properties["BoreasLCDMain"];
+                    if (boreasLCDMain != null)
+                        boreasLCDMain.Open_Brightness_Rotation_Waiting(i);
+                    break;
+                case 3:
+                    if (auraLCDMain == null)
+                        auraLCDMain = (ZEUS_CAST.Page.AuraLCDDisplay.AuraLCDMain)Application.Current.Properties["AuraLCDMain"];
+                    if (auraLCDMain != null)
+                        auraLCDMain.Open_Brightness_Rotation_Waiting(i);
+                    break;
+                default:
+                    if (chioneLCDMain == null)
+                        chioneLCDMain = (ChioneLCDMain)Application.Current.Properties["ChioneLCDMain"];
+                    if (chioneLCDMain != null)
+                        chioneLCDMain.Open_Brightness_Rotation_Waiting(i);
+                    break;
+            }
         }
 
         /// <summary>
@@ -575,6 +670,34 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             // The file sits under the application base folder, not under UsrPath, so all layouts
             // of the same screen model share one file.
             FileWrite<ClassDisplay>(Appl + UsrFile, classDisplay);
+        }
+
+        /// <summary>
+        /// The settings used when none could be read: in every layout A shows the CPU temperature,
+        /// B the GPU load, C the GPU temperature and D the motherboard temperature, in white, over
+        /// the model's default wallpaper. The names stay empty, so the first device of each kind is
+        /// shown. NoteInitBool marks the settings as new.
+        /// </summary>
+        private void NoteInit(int Infor_No)
+        {
+            void Fill(UsrData usrData, int device, int sensor, string title)
+            {
+                usrData.InforDEVICE = device;
+                usrData.InforSENSOR = sensor;
+                usrData.Title = title;
+                usrData.R = usrData.G = usrData.B = 255;
+            }
+            classDisplay = new ClassDisplay();
+            foreach (UsrDataS usrDataS in new[] { classDisplay.usrDataS1, classDisplay.usrDataS2, classDisplay.usrDataS3, classDisplay.usrDataS4 })
+            {
+                Fill(usrDataS.usrDataA, 4, 2, "CPU Temp.");
+                Fill(usrDataS.usrDataB, 20, 32, "GPU Load");
+                Fill(usrDataS.usrDataC, 20, 2, "GPU Temp.");
+                Fill(usrDataS.usrDataD, 400, 2, "MB Temp.");
+                usrDataS.UsrBackSort = 1;
+                usrDataS.UsrBackPath = UsrPath + "image\\Default_wallpaper01.jpg";
+            }
+            NoteInitBool = true;
         }
         public void GetUserNote(int Infor_No)
         {

@@ -93,6 +93,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         {
             // 配置計時器每1分鐘更新一次天氣
             LoadSettings();
+            LoadCities();
             ConfigureTimer();
         }
 
@@ -326,7 +327,9 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
         private void Button_Click_Apply(object sender, RoutedEventArgs e)
         {
-
+            // Sends the weather clip the page plays to the panel.
+            if (!string.IsNullOrEmpty(strWeatherBGFile))
+                _messenger.SendPlayFile(strWeatherBGFile);
         }
 
         private void Border_MouseDownBrightness_Rotation(object sender, System.Windows.Input.MouseButtonEventArgs e)

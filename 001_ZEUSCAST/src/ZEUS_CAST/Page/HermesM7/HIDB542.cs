@@ -1,0 +1,21 @@
+using GallaRo;
+
+namespace ZEUS_CAST.Page.HermesM7
+{
+    /// <summary>
+    /// The mouse's dongle side (PID B542) over HID, with the firmware version its USB listing gave.
+    /// </summary>
+    public class HIDB542 : HidTool
+    {
+        public int FimwareVer_H;
+        public int FimwareVer_L;
+
+        public HIDB542(string FileName, HookHidToMain hookHidToMain, int VerH, int VerL)
+        {
+            Create_AD(FileName);
+            this.hookHidToMain = hookHidToMain;
+            FimwareVer_H = VerH;
+            FimwareVer_L = VerL;
+        }
+    }
+}

@@ -1,45 +1,12 @@
-using System;
-using System.Windows;
-using GallaRo;
-
 namespace ZEUS_CAST.Page.AtlasDigitalDisplay
 {
     /// <summary>
-    /// The digital display with PID B538 over HID. It takes the CPUID object on the first CPUID pass.
+    /// The digital display with PID B538 over HID.
     /// </summary>
-    public class HIDB538II : HidTool
+    public class HIDB538II : CpuDisplayHid
     {
-        public CPUID cpuid;
-        private int nCPUIDStartSuccess = 0;
-
-        public HIDB538II(string FileName, HookHidToMain hookHidToMain)
+        public HIDB538II(string FileName, HookHidToMain hookHidToMain) : base("B538", FileName, hookHidToMain)
         {
-            Create_AD(FileName);
-            this.hookHidToMain = hookHidToMain;
-        }
-
-        public void HookCpuIdUp(int h)
-        {
-            // The start message is logged once, however many times this hook fires.
-            if (nCPUIDStartSuccess == 0)
-            {
-                nCPUIDStartSuccess = 1;
-                Console.WriteLine("ZEUS CAST: CPUID Start Success(B538)");
-                GallaRo.Log.Info("ZEUS CAST: CPUID Start Success(B538)");
-            }
-            if (cpuid == null)
-            {
-                cpuid = (CPUID)Application.Current.Properties["cpuid"];
-            }
-        }
-
-        /// <summary>
-        /// Closes the device, then tells the main window B538 has stopped.
-        /// </summary>
-        public void StopThread()
-        {
-            Close();
-            hookHidToMain("B538", 0);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace ZEUS_CAST.Page.Setting
         ChioneLCDMain lChioneLCDMain;
         BoreasLCDMain lBoreasLCDMain;
         AuraLCDMain lAuraLCDMain;
-        List<SerVer> ListSerVer;
+        List<SerVer> ListSerVer = new List<SerVer>();
         /// <summary>
         /// One entry of the online version list. HID is matched against a device product code or
         /// the app name, and Ve is a dotted version string compared through rf.
@@ -125,7 +125,7 @@ namespace ZEUS_CAST.Page.Setting
                         SetVer("B533", hid533.USB_30H());
                     }
                 }
-                catch (WebException ex)
+                catch (HttpRequestException ex)
                 {
                     // Without the online list the device rows are still built, so the installed
                     // firmware versions stay visible.

@@ -9,7 +9,7 @@ namespace ZEUS_CAST.Page.Setting
 {
     /// <summary>
     /// The SETTINGS page: temperature unit, run at logon, close button, logging and language,
-    /// above the version list (SetVersion).
+    /// with the version list (SetVersion) on a second tab.
     /// </summary>
     public partial class SettingMain : UserControl
     {

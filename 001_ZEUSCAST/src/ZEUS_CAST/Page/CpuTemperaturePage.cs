@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using ZEUS_CAST.Class;
 
 namespace ZEUS_CAST.Page
 {
@@ -14,6 +15,7 @@ namespace ZEUS_CAST.Page
         private Func<CPUID> cpuid;
         private TextBlock textTemp = new TextBlock() { Margin = new Thickness(20) };
         private DispatcherTimer timer = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(1) };
+        private Class_Temperature Ctem = new Class_Temperature();
 
         protected CpuTemperaturePage(Func<CPUID> cpuid)
         {
@@ -29,7 +31,10 @@ namespace ZEUS_CAST.Page
             CPUID c = cpuid();
             if (c != null)
             {
-                textTemp.Text = "CPU " + c.sENSORcpuTEM.Value.ToString("0.0") + " °C";
+                // The unit follows the setting, converted as on the home page.
+                textTemp.Text = ((Main)Application.Current.Properties["winmain"]).Temperature == 2
+                    ? "CPU " + Ctem.cTof(Convert.ToInt32(c.sENSORcpuTEM.Value)) + " °F"
+                    : "CPU " + c.sENSORcpuTEM.Value.ToString("0.0") + " °C";
             }
         }
 

@@ -32,7 +32,8 @@ namespace ZEUS_CAST.Usb
 
         /// <summary>
         /// Rescans into ListHIDPorts. Callers take the first entry of a PID, so the interfaces that
-        /// take output reports (the ones a device is driven through) are put before the others.
+        /// take feature reports (the ones the HID classes talk through, HidTool.GetFeature) are put
+        /// before the others.
         /// </summary>
         public void Find()
         {
@@ -45,7 +46,7 @@ namespace ZEUS_CAST.Usb
                 port.DevicePath = device.DevicePath;
                 port.FimwareVer_H = device.ReleaseNumberBcd >> 8;
                 port.FimwareVer_L = device.ReleaseNumberBcd & 0xFF;
-                if (device.GetMaxOutputReportLength() > 0)
+                if (device.GetMaxFeatureReportLength() > 0)
                 {
                     ListHIDPorts.Insert(control, port);
                     control++;

@@ -471,9 +471,8 @@ public class CPUID
         }
 
 
-        // Returns after the first sensor in the list that reads, so later entries are not
-        // refreshed in that call; 0 is returned when none reads.
-        float CPUIDReadValues(List<SENSOR> Ls)
+        // Refreshes every sensor in the list that reads; one that does not keeps its last value.
+        void CPUIDReadValues(List<SENSOR> Ls)
         {
             foreach (SENSOR s in Ls)
             {
@@ -486,10 +485,8 @@ public class CPUID
                 {
                     s.Value = fValue;
                     s.sensorName = sensorname;
-                    return fValue;
                 }
             }
-            return 0;
         }
 
 

@@ -48,7 +48,7 @@ namespace ZEUS_CAST.Tests
             return new { @class = deviceClass, name = name, sensors = sensors };
         }
 
-        private static void WriteTable(string cpuTemperatureName)
+        private static void WriteTable(string cpuTemperatureName, float memoryTemperature = 35)
         {
             object table = new
             {
@@ -68,8 +68,8 @@ namespace ZEUS_CAST.Tests
                     }),
                     Device(32, "GPU B", new Dictionary<int, object[]> { { 8192, new[] { Sensor("GPU", 62) } } }),
                     Device(16, "Drive", new Dictionary<int, object[]> { { 8192, new[] { Sensor("Assembly", 30) } } }),
-                    Device(2048, "DIMM A", new Dictionary<int, object[]> { { 8192, new[] { Sensor("Module", 35) } } }),
-                    Device(2048, "DIMM B", new Dictionary<int, object[]> { { 8192, new[] { Sensor("Module", 36) } } }),
+                    Device(2048, "DIMM A", new Dictionary<int, object[]> { { 8192, new[] { Sensor("Module", memoryTemperature) } } }),
+                    Device(2048, "DIMM B", new Dictionary<int, object[]> { { 8192, new[] { Sensor("Module", memoryTemperature + 1) } } }),
                     Device(1024, "Board", new Dictionary<int, object[]>
                     {
                         { 12288, new[] { Sensor("CPU", 900), Sensor("Pump", -CPUIDSDK.MAX_FLOAT), Sensor("System", 700) } },
@@ -131,6 +131,20 @@ namespace ZEUS_CAST.Tests
             WaitFor(hookups, seen + 2, 10);
             Assert.Equal(41f, cpuid.sENSORcpuTEM.Value);
             Assert.Equal(12f, cpuid.sENSORcpuPOW.Value);
+        }
+
+        [Fact]
+        public void MemoryModules_EachReadOnEveryPass()
+        {
+            WriteTable("Package");
+            StartCPUID();
+            WaitFor(hookups, 1, 10);
+            Assert.Equal(new[] { 35f, 36f }, cpuid.ListSensorMemoryTEM.Select(s => s.Value));
+
+            WriteTable("Package", 45);
+            int seen = hookups.Count;
+            WaitFor(hookups, seen + 2, 10);
+            Assert.Equal(new[] { 45f, 46f }, cpuid.ListSensorMemoryTEM.Select(s => s.Value));
         }
 
         [Fact]

@@ -100,7 +100,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             TestStackPanel = new StackPanel { Orientation = Orientation.Horizontal };
             for (int n = 0; n < 9; n++)
             {
-                Button bkButton = new Button();
+                Button bkButton = new Button { Content = (n + 1).ToString() };
                 bkButton.Tag = n;
                 bkButton.Click += Button_Click;
                 TestStackPanel.Children.Add(bkButton);
@@ -168,7 +168,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             TabControl tabControl = new TabControl();
 
             // 資訊頁
-            TabItem1 = new TabItem();
+            TabItem1 = new TabItem { Header = "Data" };
             TabItem1.PreviewMouseDown += TabItem_PreviewMouseDown;
             TabItem1.MouseDown += TabItem_MouseDown;
             StackPanel inforPanel = new StackPanel();
@@ -209,7 +209,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             TextBoxInfor_B = new TextBox();
             inforPanel.Children.Add(TextBoxInfor_B);
 
-            Button inforButton = new Button();
+            Button inforButton = new Button { Content = "Save" };
             inforButton.Click += Button_MouseDownInfor;
             inforPanel.Children.Add(inforButton);
 
@@ -217,13 +217,13 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             tabControl.Items.Add(TabItem1);
 
             // 背景頁
-            TabItem2 = new TabItem();
+            TabItem2 = new TabItem { Header = "Background" };
             TabItem2.PreviewMouseDown += TabItem_PreviewMouseDown;
             TabItem2.MouseDown += TabItem_MouseDown;
             StackPanel bkPanel = new StackPanel();
             TabControl bkTabControl = new TabControl();
 
-            TabItem_BkImg = new TabItem();
+            TabItem_BkImg = new TabItem { Header = "Image" };
             UniformGrid_Img = new UniformGrid();
             RadioButton imgRadioButton = new RadioButton();
             imgRadioButton.Click += RadioButton_Click_BkImg;
@@ -231,7 +231,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             TabItem_BkImg.Content = UniformGrid_Img;
             bkTabControl.Items.Add(TabItem_BkImg);
 
-            TabItem_BkMp4 = new TabItem();
+            TabItem_BkMp4 = new TabItem { Header = "Video" };
             UniformGrid_Mp4 = new UniformGrid();
             RadioButton mp4RadioButton = new RadioButton();
             mp4RadioButton.Click += RadioButton_Click_BkMp4;
@@ -241,11 +241,11 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
             bkPanel.Children.Add(bkTabControl);
 
-            Add = new Button();
+            Add = new Button { Content = "Add" };
             Add.Click += Button_Click_Add;
             bkPanel.Children.Add(Add);
 
-            Button applyButton = new Button();
+            Button applyButton = new Button { Content = "Apply" };
             applyButton.Click += Button_Click_Apply;
             bkPanel.Children.Add(applyButton);
 
@@ -253,19 +253,19 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             tabControl.Items.Add(TabItem2);
 
             // 亮度與旋轉
-            Border brightBorder = new Border { Tag = 0 };
+            Border brightBorder = new Border { Tag = 0, Background = Brushes.Transparent };
             brightBorder.MouseDown += Border_MouseDownBrightness_Rotation;
-            TextBright = new TextBlock();
+            TextBright = new TextBlock { Text = "Brightness" };
             brightBorder.Child = TextBright;
             borderPanel.Children.Add(brightBorder);
 
-            Border rotationBorder = new Border { Tag = 1 };
+            Border rotationBorder = new Border { Tag = 1, Background = Brushes.Transparent };
             rotationBorder.MouseDown += Border_MouseDownBrightness_Rotation;
-            TextRotation = new TextBlock();
+            TextRotation = new TextBlock { Text = "Rotation" };
             rotationBorder.Child = TextRotation;
             borderPanel.Children.Add(rotationBorder);
 
-            Border thirdBorder = new Border { Tag = 2 };
+            Border thirdBorder = new Border { Tag = 2, Background = Brushes.Transparent, Child = new TextBlock { Text = "Advanced" } };
             thirdBorder.MouseDown += Border_MouseDownBrightness_Rotation;
             borderPanel.Children.Add(thirdBorder);
 

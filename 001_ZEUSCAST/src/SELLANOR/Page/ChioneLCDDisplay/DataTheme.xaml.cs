@@ -439,6 +439,8 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         // RadioButton 的單擊事件處理
         public void RadioButton_Click_DeleteImg(object sender, RoutedEventArgs e)
         {
+            // The delete button sits inside the tile, whose click must not pick the deleted file.
+            e.Handled = true;
             // 獲取被點擊的 RadioButton
             RadioButton? selectedRadioButton = (RadioButton)sender;
             string s = selectedRadioButton.Tag.ToString();
@@ -459,6 +461,8 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         }
         public void RadioButton_Click_DeleteMp4(object sender, RoutedEventArgs e)
         {
+            // The delete button sits inside the tile, whose click must not pick the deleted file.
+            e.Handled = true;
             // 獲取被點擊的 RadioButton
             RadioButton? selectedRadioButton = (RadioButton)sender;
             string s = selectedRadioButton.Tag.ToString();

@@ -54,7 +54,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             switch (_Style)
             {
                 case 1: SetLCDSize(480, 480); ProductNameText.Text = "Chione LCD Display"; break;
-                case 2: SetLCDSize(272, 480); ProductNameText.Text = "Broeas LCD Display"; break;
+                case 2: SetLCDSize(272, 480); ProductNameText.Text = "BOREAS LCD Display"; break;
                 default: SetLCDSize(480, 480); break;
             }
             DemoModeList();
@@ -435,8 +435,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 return;
             }
 
-            // Seconds again, matching the mapping in LoadSettings. An unrecognised sender falls
-            // back to 0.
+            // Seconds for the panel, as in LoadSettings. An unrecognised sender falls back to 0.
             uint nTimeout = 0;
             if (radioButton == TimeoutButton0)
             {
@@ -459,10 +458,11 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 nTimeout = 0;
             }
 
-            // The registry is written before the device is told. A failed send therefore still
-            // leaves the choice saved.
+            // The registry keeps the mode 0 to 3 that LoadSettings reads (600 s a step), and is
+            // written before the device is told. A failed send therefore still leaves the choice
+            // saved.
             if (settingsManager != null)
-                settingsManager.SetDWordValue("HWTimeOut", (int)nTimeout);
+                settingsManager.SetDWordValue("HWTimeOut", (int)nTimeout / 600);
 
             if (_messenger != null)
             {

@@ -109,7 +109,15 @@ namespace GASerialControl
             if (p != null)
             {
                 p.DataReceived -= Port_DataReceived;
-                p.Close();
+                try
+                {
+                    p.Close();
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    // The panel was unplugged: the port is gone already.
+                    Console.WriteLine($"ZEUS CAST: SerialMessenger: close failed: {ex.Message}");
+                }
             }
             queueEvent.Set();
             if (worker != null && worker != Thread.CurrentThread)

@@ -71,6 +71,27 @@ namespace ZEUS_CAST.Tests
         }
 
         [Fact]
+        public void HandWithBaseExtension_PaintsATailBehindTheCentre()
+        {
+            Action<Graphics>[] hands =
+            {
+                g => SyraRexClockRenderer.DrawTaperedHand(g, 0.25, 200, Brushes.White, 6, 2, Size, Size, 20),
+                g => SyraRexClockRenderer2.DrawTaperedHand(g, 0.25, 200, Brushes.White, 6, 2, Size, Size, 20),
+            };
+            foreach (Action<Graphics> hand in hands)
+            {
+                using (Bitmap bitmap = Paint(hand))
+                {
+                    // The tail runs 20 px to the left of the centre, the blade 200 px to the right.
+                    Assert.True(Painted(bitmap, Centre - 10, Centre));
+                    Assert.True(Painted(bitmap, Centre - 18, Centre + 3));
+                    Assert.False(Painted(bitmap, Centre - 25, Centre));
+                    Assert.True(Painted(bitmap, Centre + 100, Centre + 3));
+                }
+            }
+        }
+
+        [Fact]
         public void TicksNumbersAndCentre_PaintInsideTheFace()
         {
             using (Bitmap ticks = Paint(g => SyraRexClockRenderer.DrawClockTicks(g, 200, Brushes.White, Brushes.Gray, Size, Size)))

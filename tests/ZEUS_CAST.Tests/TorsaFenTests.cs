@@ -45,5 +45,38 @@ namespace ZEUS_CAST.Tests
             Assert.Equal(count, frames.Count);
             Assert.All(frames.ToArray(), s => Assert.Equal(new Size(1600, 1200), s));
         }
+
+        [Fact]
+        public void StartAgain_StopsTheRunningCameraFirst()
+        {
+            TorsaFen fen = new TorsaFen();
+            fen.LoadWebCamList();
+            ManualResetEvent inFirst = new ManualResetEvent(false);
+            ManualResetEvent release = new ManualResetEvent(false);
+            bool firstReturned = false;
+            int firstFrames = 0;
+            fen.StartWebCam(1, 0, (sender, e) =>
+            {
+                Interlocked.Increment(ref firstFrames);
+                inFirst.Set();
+                release.WaitOne(2000);
+                firstReturned = true;
+            });
+            Assert.True(inFirst.WaitOne(5000));
+
+            // The first camera is inside its frame handler until released, so a start that waits
+            // for it to stop returns only after that handler has returned.
+            new Thread(() => { Thread.Sleep(300); release.Set(); }).Start();
+            List<Size> frames = new List<Size>();
+            fen.StartWebCam(1, 1, (sender, e) => { lock (frames) frames.Add(e.Frame.Size); });
+            Assert.True(firstReturned);
+            int count = firstFrames;
+
+            Assert.True(WaitUntil(() => frames.Count >= 2));
+            Assert.Equal(count, firstFrames);
+            Assert.All(frames.ToArray(), s => Assert.Equal(new Size(1600, 1200), s));
+            fen.StopWebCam();
+            Assert.True(WaitUntil(() => !fen.IsRunning()));
+        }
     }
 }

@@ -35,7 +35,7 @@ namespace GallaRo
 
         /// <summary>
         /// Each numeral is centred on a circle of clockRadius around the image centre. The Font is
-        /// created on every call and never disposed.
+        /// created on every call and disposed at its end.
         /// </summary>
         public static void DrawNumbers(Graphics g, int clockRadius, Brush brush, int fontSize, int LCDWidth = 480, int LCDHeight = 480, bool useRoman = false )
         {
@@ -43,7 +43,7 @@ namespace GallaRo
             g.PageUnit = GraphicsUnit.Pixel;
             g.PageScale = 1.0f; // Ensure no scaling interference
 
-            Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
+            using Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
 
             int width = LCDWidth;
             int height = LCDHeight;
@@ -97,8 +97,7 @@ namespace GallaRo
         }
 
         /// <summary>
-        /// Draws a radial segment from startRadius to endRadius. The Pen is created per tick and
-        /// not disposed.
+        /// Draws a radial segment from startRadius to endRadius with a Pen made for this tick.
         /// </summary>
         public static void DrawTick(Graphics g, double angle, double startRadius, double endRadius, float thickness, Brush brush, int LCDWidth = 480, int LCDHeight = 480)
         {
@@ -110,7 +109,8 @@ namespace GallaRo
             double yStart = heigth / 2 + startRadius * Math.Sin(angle);
             double xEnd = width / 2 + endRadius * Math.Cos(angle);
             double yEnd = heigth / 2 + endRadius * Math.Sin(angle);
-            g.DrawLine(new Pen(brush, thickness), (float)xStart, (float)yStart, (float)xEnd, (float)yEnd);
+            using Pen pen = new Pen(brush, thickness);
+            g.DrawLine(pen, (float)xStart, (float)yStart, (float)xEnd, (float)yEnd);
         }
 
         /// <summary>
@@ -182,14 +182,14 @@ namespace GallaRo
             // Fixed end point, but different widths at start
             PointF endPoint = new PointF(width + (float)(length * Math.Cos(angle)), height + (float)(length * Math.Sin(angle)));
 
-            // These give the point baseExtension px behind the centre. Subtracting them below
-            // moves the base forward, so callers pass a positive extension for a tail.
+            // These give the point baseExtension px behind the centre. Adding them below moves the
+            // base back past the centre, so a positive extension gives a tail.
             float dynamicBaseX = (float)(baseExtension * Math.Cos(angle + Math.PI)); // Opposite of tip direction
             float dynamicBaseY = (float)(baseExtension * Math.Sin(angle + Math.PI));
 
             // Base (wider end)
-            points[0] = new PointF(width - sin * startWidth - dynamicBaseX, height + cos * startWidth - dynamicBaseY); // Left base
-            points[1] = new PointF(width + sin * startWidth - dynamicBaseX, height - cos * startWidth - dynamicBaseY); // Right base
+            points[0] = new PointF(width - sin * startWidth + dynamicBaseX, height + cos * startWidth + dynamicBaseY); // Left base
+            points[1] = new PointF(width + sin * startWidth + dynamicBaseX, height - cos * startWidth + dynamicBaseY); // Right base
             // points[2] and points[5] return to the centre width, so the tail and the hand share
             // one outline. With baseExtension 0, points 0/5 and 1/2 coincide.
             points[2] = new PointF(width + sin * startWidth, height - cos * startWidth);

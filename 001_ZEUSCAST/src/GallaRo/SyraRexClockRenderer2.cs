@@ -40,7 +40,7 @@ namespace GallaRo
             int width = LCDWidth;
             int height = LCDHeight;
 
-            Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
+            using Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
 
             for (int i = 1; i <= 12; i++)
             {
@@ -65,7 +65,7 @@ namespace GallaRo
             int width = LCDWidth;
             int height = LCDHeight;
 
-            Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
+            using Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
 
             for (int i = 1; i <= 12; i++)
             {
@@ -105,7 +105,7 @@ namespace GallaRo
         }
 
         /// <summary>
-        /// The Pen is created per tick and not disposed.
+        /// The Pen is made for this tick and disposed after it.
         /// </summary>
         public static void DrawTick(Graphics g, double angle, double startRadius, double endRadius, float thickness, Brush brush, int LCDWidth = 480, int LCDHeight = 480)
         {
@@ -116,7 +116,8 @@ namespace GallaRo
             double yStart = height / 2 + startRadius * Math.Sin(angle);
             double xEnd = width / 2 + endRadius * Math.Cos(angle);
             double yEnd = height / 2 + endRadius * Math.Sin(angle);
-            g.DrawLine(new Pen(brush, thickness), (float)xStart, (float)yStart, (float)xEnd, (float)yEnd);
+            using Pen pen = new Pen(brush, thickness);
+            g.DrawLine(pen, (float)xStart, (float)yStart, (float)xEnd, (float)yEnd);
         }
 
         /// <summary>
@@ -226,14 +227,13 @@ namespace GallaRo
             // Fixed end point, but different widths at start
             PointF endPoint = new PointF(width + (float)(length * Math.Cos(angle)), height + (float)(length * Math.Sin(angle)));
 
-            // Subtracting this offset from the base moves it backward past the centre by
-            // baseExtension px.
+            // Adding this offset to the base moves it backward past the centre by baseExtension px.
             float dynamicBaseX = (float)(baseExtension * Math.Cos(angle + Math.PI)); // Opposite of tip direction
             float dynamicBaseY = (float)(baseExtension * Math.Sin(angle + Math.PI));
 
             // Base (wider end)
-            points[0] = new PointF(width - sin * startWidth - dynamicBaseX, height + cos * startWidth - dynamicBaseY); // Left base
-            points[1] = new PointF(width + sin * startWidth - dynamicBaseX, height - cos * startWidth - dynamicBaseY); // Right base
+            points[0] = new PointF(width - sin * startWidth + dynamicBaseX, height + cos * startWidth + dynamicBaseY); // Left base
+            points[1] = new PointF(width + sin * startWidth + dynamicBaseX, height - cos * startWidth + dynamicBaseY); // Right base
             // Points 2 and 5 close the tail back to the centre width before the blade runs to the
             // tip.
             points[2] = new PointF(width + sin * startWidth, height - cos * startWidth);

@@ -49,13 +49,13 @@ namespace GallaRo
 
         public void StartWebCam(int cameraIndex, int resolutionIndex, NewFrameEventHandler NewFrame)
         {
-            // StopWebCam is async void, so it is not awaited. The new source below can start while
-            // the old one is still stopping.
+            // The old source is stopped fully before the new one for the same device starts.
             if(videoSource != null)
             {
                 if(videoSource.IsRunning)
                 {
-                    StopWebCam();
+                    videoSource.SignalToStop();
+                    videoSource.WaitForStop();
                 }
             }
 

@@ -1389,13 +1389,12 @@ namespace ZEUS_CAST.Page
             // also falls through the cases below.
             if (msg == 0x0219)  // WM_DEVICECHANGE
             {
-                // Any WM_DEVICECHANGE restarts the listener. If one arrives before Window_Loaded
-                // has run UsbInit, UsbInit runs here first so lis is not null.
-                if (lis == null)
+                // Any WM_DEVICECHANGE restarts the listener. One that arrives before Window_Loaded
+                // has run UsbInit finds no listener yet; UsbInit's own scan then finds the device.
+                if (lis != null)
                 {
-                    UsbInit();
+                    lis.Start();
                 }
-                lis.Start();
             }
 
             switch (msg)
@@ -1977,8 +1976,12 @@ namespace ZEUS_CAST.Page
                         if (hIDB53A != null)
                         {
                             hIDB53A.StopThread();
+                            cpuid.hookup -= new CPUID.HookUp(hIDB53A.HookCpuIdUp);
                         }
                         hIDB53A = null;
+                        // The page goes with its HID object; the next plug-in builds both anew.
+                        boreasM2?.ExitControl();
+                        boreasM2 = null;
                         break;
                     }
 
@@ -2001,8 +2004,12 @@ namespace ZEUS_CAST.Page
                         if (hIDB538 != null)
                         {
                             hIDB538.StopThread();
+                            cpuid.hookup -= new CPUID.HookUp(hIDB538.HookCpuIdUp);
                         }
                         hIDB538 = null;
+                        // The page goes with its HID object; the next plug-in builds both anew.
+                        atlasP1?.ExitControl();
+                        atlasP1 = null;
                         break;
                     }
 
@@ -2024,8 +2031,12 @@ namespace ZEUS_CAST.Page
                         if (hIDB53C != null)
                         {
                             hIDB53C.StopThread();
+                            cpuid.hookup -= new CPUID.HookUp(hIDB53C.HookCpuIdUp);
                         }
                         hIDB53C = null;
+                        // The page goes with its HID object; the next plug-in builds both anew.
+                        chioneDigital?.ExitControl();
+                        chioneDigital = null;
                         break;
                     }
 
@@ -2125,8 +2136,12 @@ namespace ZEUS_CAST.Page
                         if (hIDB533 != null)
                         {
                             hIDB533.StopThread();
+                            cpuid.hookup -= new CPUID.HookUp(hIDB533.HookCpuIdUp);
                         }
                         hIDB533 = null;
+                        // The page goes with its HID object; the next plug-in builds both anew.
+                        chioneVa?.ExitControl();
+                        chioneVa = null;
                         break;
                     }
 
@@ -2200,11 +2215,11 @@ namespace ZEUS_CAST.Page
                 // Actively check if the device is already online
                 foreach (string pid in pids)
                 {
-                    // These PIDs are checked through WMI. The others are checked through the HID
-                    // device list.
-                    if (pid == "B53D" || pid == "B53B" || pid == "B547" || pid == "0111")
+                    // These PIDs are checked through WMI, 0111 under its own vendor ID as at start.
+                    // The others are checked through the HID device list.
+                    if (pid == "B53D" || pid == "B53B" || pid == "B547" || pid == "0111" || pid == "B540")
                     {
-                        if (PIDOnline(pid))
+                        if (pid == "0111" ? PIDOnline2(pid) : PIDOnline(pid))
                         {
                             Del(pid);
                             Add(pid);
@@ -2221,8 +2236,14 @@ namespace ZEUS_CAST.Page
                 }
             }
 
-            // 
+            // The HERMES M7 entry is filed under B541 whichever side is plugged, as LinkSub adds
+            // it, so while it exists it is built once more here, and the loop's B542 entry goes.
             Del("B541");
+            Del("B542");
+            if (B541_2 == 1)
+            {
+                Add("B541");
+            }
 
             bool IsUsbOnline(string currentPid)
             {
@@ -2386,6 +2407,7 @@ namespace ZEUS_CAST.Page
             Microsoft.Win32.SystemEvents.SessionEnding -= OnSessionEnding;
             Microsoft.Win32.SystemEvents.SessionEnded -= OnSessionEnded;
             Microsoft.Win32.SystemEvents.SessionSwitch -= OnSessionSwitch;
+            UnregisterPowerNotifications();
         }
 
         // Power notification callback method

@@ -90,13 +90,15 @@ namespace ZEUS_CAST.Page.Home
         }
         /// <summary>
         /// Fresh events are made on each start, so a stop signal left set by the previous hide does
-        /// not end the new thread at once.
+        /// not end the new thread at once. Each loop keeps its own pair, so a loop still waiting
+        /// out its last second sees the stop meant for it.
         /// </summary>
         public void NetworkRun()
         {
             SEventNetwork = new ManualResetEvent(false);
             PEventNetwork = new ManualResetEvent(true);
-            ThreadNetwork = new Thread(network);
+            ManualResetEvent stop = SEventNetwork, pause = PEventNetwork;
+            ThreadNetwork = new Thread(() => network(stop, pause));
             ThreadNetwork.Name = "ThreadNetwork";
             ThreadNetwork.Start();
         }
@@ -114,14 +116,14 @@ namespace ZEUS_CAST.Page.Home
         /// This is async void with no synchronization context. After the first await the loop
         /// continues on the thread pool, so the named thread itself ends after one pass.
         /// </summary>
-        async private void network()
+        async private void network(ManualResetEvent stop, ManualResetEvent pause)
         {
             bool run;
             run = true;
             do
             {
-                PEventNetwork.WaitOne(-1);
-                if (SEventNetwork.WaitOne(0))
+                pause.WaitOne(-1);
+                if (stop.WaitOne(0))
                 {
                     run = false;
                     break;
@@ -169,8 +171,9 @@ namespace ZEUS_CAST.Page.Home
             }
         }
         /// <summary>
-        /// Passing true starts a thread that polls the sensors every CpuDelay (500 ms). Passing
-        /// false signals that thread to stop on its next pass.
+        /// Passing true stops a thread still polling and starts one that polls the sensors every
+        /// CpuDelay (500 ms), with events of its own. Passing false signals that thread to stop on
+        /// its next pass.
         /// </summary>
         public void Cpuid(bool b = true)
         {
@@ -180,14 +183,16 @@ namespace ZEUS_CAST.Page.Home
             }
             if (b)
             {
+                Scpu.Set();
                 Scpu = new ManualResetEvent(false);
                 Pcpu = new ManualResetEvent(true);
+                ManualResetEvent stop = Scpu, pause = Pcpu;
                 ThreadCpuid = new Thread(async () =>
                 {
                     while (true)
                     {
-                        Pcpu.WaitOne(-1);
-                        if (Scpu.WaitOne(0))
+                        pause.WaitOne(-1);
+                        if (stop.WaitOne(0))
                         {
                             break;
                         }

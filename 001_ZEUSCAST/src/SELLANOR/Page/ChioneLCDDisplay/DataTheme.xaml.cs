@@ -271,18 +271,18 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
             // This test comes after the Default_ test, so the lock style wins for the applied
             // background. The comparison trims and ignores case. That tile becomes radioButtonOd
-            // so Apply can unlock it later.
+            // so Apply can unlock it later, and gets its delete handler only then.
             if (radioButton2.Tag.ToString().Trim().Equals(UsrBackPath.Trim(), StringComparison.OrdinalIgnoreCase))
             {
                 radioButton2.Style = (Style)FindResource("RadioButton-LCD-LISTImageLock");
                 radioButtonOd = radioButton;
             }
 
-            if (i == 1)
+            if (i == 1 && radioButtonOd != radioButton)
             {
                 radioButton2.Click += RadioButton_Click_DeleteImg;
             }
-            if (i == 2)
+            if (i == 2 && radioButtonOd != radioButton)
             {
                 radioButton2.Click += RadioButton_Click_DeleteMp4;
             }

@@ -354,9 +354,8 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         {
             try
             {
-                // Polls until the status is exactly "succeeded" or "failed". Any other status,
-                // including a missing one (null), keeps the loop going with no upper bound. A
-                // non-success HTTP response is still parsed as JSON here.
+                // Polls until the status is exactly "succeeded" or "failed". An error response,
+                // or a body with no status, is reported and ends the loop.
                 while (true)
                 {
                     var response = await client.GetAsync($"https://api.openai.com/v1/fine-tunes/{fineTuneId}");
@@ -364,6 +363,11 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                     dynamic result = JsonConvert.DeserializeObject(responseString);
 
                     string status = result.status;
+                    if (!response.IsSuccessStatusCode || status == null)
+                    {
+                        MessageBox.Show("ZEUS CAST: Error monitoring fine-tune: " + responseString);
+                        break;
+                    }
                     if (status == "succeeded" || status == "failed")
                     {
                         MessageBox.Show($"ZEUS CAST: Fine-tune {status}");
@@ -421,7 +425,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             apiKey = APIKeyManager.GetAPIKeyFromRegistry();
             // This local client hides the static field of the same name. Only this method sees the
             // Authorization header set on it.
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", apiKey);
             var content = new StringContent(JsonConvert.SerializeObject(new
             {

@@ -284,7 +284,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                                 // Checking a timeout button here raises
                                 // TimeoutRadioButton_Checked. While the link is up, that handler
                                 // writes the registry and sends the timeout back to the device.
-                                if (nStartup_Logo != -1)
+                                if (nTimeout != -1)
                                 {
                                     // The firmware timeout is bucketed in tens, as the button
                                     // labels show: 0 selects Never, 1..10 selects 10 min, 11..20

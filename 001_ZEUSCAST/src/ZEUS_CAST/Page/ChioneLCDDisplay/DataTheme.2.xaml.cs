@@ -1032,6 +1032,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 // cover the video.
                 backgroundImage.Source = new BitmapImage(new Uri(staticImagePath, UriKind.RelativeOrAbsolute)); // 使用Uri加載靜態圖片
                 backgroundMediaViewer.Source = videoUri; // 使用Uri處理影片路徑
+                backgroundMediaViewer.MediaEnded -= backgroundMediaElement_MediaEnded;
                 backgroundMediaViewer.MediaEnded += backgroundMediaElement_MediaEnded; // 添加事件處理程序
                 backgroundMediaViewer.Play(); // 播放影片
             }

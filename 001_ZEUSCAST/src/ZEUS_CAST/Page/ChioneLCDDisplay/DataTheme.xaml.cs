@@ -613,10 +613,9 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             switch (Hook)
             {
                 case 0:
-                    // Each retry blocks the calling thread for 500 ms and then reads HookNo again,
-                    // so this returns only after the value leaves 0.
-                    Thread.Sleep(500);
-                    Init_CpuId();
+                    // HookNo is read again in 500 ms on the UI thread, which stays free meanwhile;
+                    // a theme stopped by then (LcdInfor 0) is not started.
+                    System.Threading.Tasks.Task.Delay(500).ContinueWith(t => Dispatcher.BeginInvoke(new Action(() => { if (LcdInfor == 411) Init_CpuId(); })));
                     return;
                 case -1:
                     // With no monitor, sensor polling, the saved layout and the background are all

@@ -310,6 +310,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 // Kept so the MediaEnded handler can reload the same clip when it loops.
                 strWeatherBGFile = videoPath;
                 backgroundMediaViewer.Source = new Uri(videoPath, UriKind.Relative);
+                backgroundMediaViewer.MediaEnded -= backgroundMediaElement_MediaEnded;
                 backgroundMediaViewer.MediaEnded += backgroundMediaElement_MediaEnded;
 
                 backgroundMediaViewer.Play();

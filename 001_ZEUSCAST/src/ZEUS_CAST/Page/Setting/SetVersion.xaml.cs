@@ -69,7 +69,7 @@ namespace ZEUS_CAST.Page.Setting
                 this.ZeusVer.Verno = assemblyproduct;
                 try
                 {
-                    var http = new HttpClient();
+                    using var http = new HttpClient();
                     // SetVerApp, SetVer and SetVerHL all read ListSerVer, so in this branch they
                     // run only after the list is parsed.
                     var response = await http.GetStringAsync("https://updates.vendor.example/Software/ZeusCast/Version.php");
@@ -209,6 +209,7 @@ namespace ZEUS_CAST.Page.Setting
             }
             this.ZeusVer.Verno = D_VERSIONS;
             this.ZeusVer.Tag = "https://updates.vendor.example/Software/ZeusCast/ZeusCast.php";
+            this.ZeusVer.Click -= ButtonVer_Click;
             this.ZeusVer.Click += ButtonVer_Click;
             if (App)
             {
@@ -342,7 +343,8 @@ namespace ZEUS_CAST.Page.Setting
         }
         /// <summary>
         /// Digital-display devices use fixed version strings and no download link. They are always
-        /// shown as latest and disabled, so their empty Tag is never opened.
+        /// shown as latest and disabled, so their empty Tag is never opened. Another pid, such as
+        /// B533 whose row SetVer builds, adds no row here.
         /// </summary>
         public void SetVerDigital(string pid)
         {
@@ -365,6 +367,8 @@ namespace ZEUS_CAST.Page.Setting
                     Ver = "1.2";
                     Ver_Download = "";
                     break;
+                default:
+                    return;
             }
             bv.Tname = Name;
             bv.Verno = Ver;

@@ -753,7 +753,7 @@ public class CPUID
         int stemp = 0, iii = 0;
         foreach (var v in CgetList)
         {
-            if (stemp != v.deviceClass) iii = 1;
+            if (stemp != v.deviceClass) { iii = 1; stemp = (int)v.deviceClass; }
             else
             {
                 iii++;

@@ -21,7 +21,7 @@ namespace GallaRo
             string fontDestinationPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), fontFileName);
 
             // A file of the same name already in the Fonts folder counts as installed, even if its
-            // contents differ; nothing is overwritten or re-registered.
+            // contents differ; it is not overwritten, but is registered again for this session.
             if (!File.Exists(fontDestinationPath))
             {
                 File.Copy(fontFilePath, fontDestinationPath);
@@ -35,6 +35,7 @@ namespace GallaRo
             }
             else
             {
+                AddFontResource(fontDestinationPath);
                 Console.WriteLine("ZEUS CAST: Font is already installed.(" + fontDestinationPath + ")");
             }
         }

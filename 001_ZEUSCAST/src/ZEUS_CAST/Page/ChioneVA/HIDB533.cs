@@ -98,10 +98,8 @@ namespace ZEUS_CAST.Page.ChioneVA
         public void StopThread()
         {
             bRunThread = false;
-            // Command 97 with zeroed data is sent unconditionally, and again when the fan speed
-            // switch is off.
+            // Command 97 with zeroed data is sent only when the fan speed switch is off.
             byte[] array = new byte[9] { 0, 97, 0, 0, 0, 0, 0, 0, 0 };
-            USB_61H(array);
             if (!user.c.FanSpeedSwich)
             {
                 USB_61H(array);

@@ -1334,7 +1334,7 @@ namespace ZEUS_CAST.Page
             // below.
             base.OnSourceInitialized(e);
             HwndSource source = HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle);//拿到句柄
-            source.AddHook(new HwndSourceHook(USBListenter));
+            source.AddHook(new HwndSourceHook(WndProc));
 
             // 
             lastWindowBounds = new Rect(Left, Top, this.Width, this.Height);
@@ -1383,7 +1383,7 @@ namespace ZEUS_CAST.Page
         /// <param name="lparam"></param>
         /// <param name="handled"></param>
         /// <returns></returns>
-        private nint USBListenter(nint hwnd, int msg, nint wparam, IntPtr lparam, ref bool handled)
+        private nint WndProc(nint hwnd, int msg, nint wparam, IntPtr lparam, ref bool handled)
         {
             // 0x0219 is WM_DEVICECHANGE. It is checked before the switch, so every device event
             // also falls through the cases below.

@@ -650,9 +650,8 @@ namespace ZEUS_CAST.Page
         /// Tag 0 marks top-level entries (Home, Settings, device headers) and Tag 10 marks device
         /// sub-pages. Any other tag only updates LeftMenuNote.
         /// </summary>
-        private void GoToPage(RadioButtonMenuIcon RBM)
+        private void GoToPage(RadioButtonMenuIcon rMenu)
         {
-            RadioButtonMenuIcon rMenu = RBM;
             string noteG;
             noteG = rMenu.Note;
             int iTag = Convert.ToInt16(rMenu.Tag);

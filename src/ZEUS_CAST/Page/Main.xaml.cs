@@ -1817,7 +1817,7 @@ namespace ZEUS_CAST.Page
         /// <summary>
         /// 0 while no entry exists for the shared B541/B542 page, 1 once Add("B541") has run.
         /// </summary>
-        private int B541_2;
+        private int hermesM7EntryAdded;
 
         public void LinkSub(string pid, bool bIsOnline, string sDevPath, int VerH, int VerL)
         {
@@ -1882,22 +1882,22 @@ namespace ZEUS_CAST.Page
                 // B542 present, gives mode 2.
                 if ((bIsOnline01 & bIsOnline02) | bIsOnline01)
                 {
-                    // B541_2 stops a second Add("B541") while the entry exists. Add never checks
+                    // hermesM7EntryAdded stops a second Add("B541") while the entry exists. Add never checks
                     // for duplicates, so without this flag every event would append another entry.
-                    if (B541_2 == 0)
+                    if (hermesM7EntryAdded == 0)
                     {
                         Add("B541");
-                        B541_2 = 1;
+                        hermesM7EntryAdded = 1;
                     }
                     hermesM7Main.API_Type(hIDB541, hIDB542, 1);
                     Console.WriteLine($" #B541 1");
                 }
                 else if (bIsOnline02)
                 {
-                    if (B541_2 == 0)
+                    if (hermesM7EntryAdded == 0)
                     {
                         Add("B541");
-                        B541_2 = 1;
+                        hermesM7EntryAdded = 1;
                     }
                     hermesM7Main.API_Type(hIDB541, hIDB542, 2);
                     Console.WriteLine($" #B541 2");
@@ -1906,9 +1906,9 @@ namespace ZEUS_CAST.Page
                 {
                     hermesM7Main.API_Type(hIDB541, hIDB542, -1);
                     // The entry is always filed under "B541", even when only B542 was present.
-                    // B541_2 is reset so the next plug-in adds it again.
+                    // hermesM7EntryAdded is reset so the next plug-in adds it again.
                     Del("B541");
-                    B541_2 = 0;
+                    hermesM7EntryAdded = 0;
                     // LeftMenuNote holds the PID of the page on screen. Leave it before its entry
                     // disappears.
                     if (LeftMenuNote.Equals("B541"))
@@ -2239,7 +2239,7 @@ namespace ZEUS_CAST.Page
             // it, so while it exists it is built once more here, and the loop's B542 entry goes.
             Del("B541");
             Del("B542");
-            if (B541_2 == 1)
+            if (hermesM7EntryAdded == 1)
             {
                 Add("B541");
             }

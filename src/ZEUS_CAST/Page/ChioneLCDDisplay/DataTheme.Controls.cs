@@ -1144,7 +1144,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 }
                 else
                 {
-                    _ = CreateNewLCDThumnail(file);
+                    _ = CreateNewLCDThumbnail(file);
                 }
             }
             // Locks the applied background's tile, whose delete BkUi left on.

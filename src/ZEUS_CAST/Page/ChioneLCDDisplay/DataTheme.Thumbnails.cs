@@ -31,7 +31,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// </summary>
         private readonly SemaphoreSlim semaphore = new SemaphoreSlim(14);
 
-        private async Task CreateNewLCDThumnail(string file)
+        private async Task CreateNewLCDThumbnail(string file)
         {
             await this.semaphore.WaitAsync();
             try

@@ -762,9 +762,9 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 Ga = usrDataSs.usrDataA.G;
                 Ba = usrDataSs.usrDataA.B;
 
-                SetTextBlock(Data4_4TexTitle, DisplayTitle, (byte)Ra, (byte)Ga, (byte)Ba);
-                SetTextBlock(Data4_4TexData, DisplayData[0], (byte)Ra, (byte)Ga, (byte)Ba);
-                SetTextBlock(Data4_4TexDataUnit, DisplayData[1], (byte)Ra, (byte)Ga, (byte)Ba);
+                SetTextBlock(Data4_4TexTitle, DisplayTitle, Ra, Ga, Ba);
+                SetTextBlock(Data4_4TexData, DisplayData[0], Ra, Ga, Ba);
+                SetTextBlock(Data4_4TexDataUnit, DisplayData[1], Ra, Ga, Ba);
 
                 // These mirror exactly what the panel shows, so other readers get the same text
                 // and colour slots.
@@ -799,21 +799,21 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 Bd = usrDataSs.usrDataD.B;
 
                 // 更新 TextBlock
-                SetTextBlock(Data1_4ATexTitle, DisplayTitle1, (byte)Ra, (byte)Ga, (byte)Ba);
-                SetTextBlock(Data1_4ATexData, DisplayData1[0], (byte)Ra, (byte)Ga, (byte)Ba);
-                SetTextBlock(Data1_4ATexDataUnit, DisplayData1[1], (byte)Ra, (byte)Ga, (byte)Ba);
+                SetTextBlock(Data1_4ATexTitle, DisplayTitle1, Ra, Ga, Ba);
+                SetTextBlock(Data1_4ATexData, DisplayData1[0], Ra, Ga, Ba);
+                SetTextBlock(Data1_4ATexDataUnit, DisplayData1[1], Ra, Ga, Ba);
 
-                SetTextBlock(Data1_4BTexTitle, DisplayTitle2, (byte)Rb, (byte)Gb, (byte)Bb);
-                SetTextBlock(Data1_4BTexData, DisplayData2[0], (byte)Rb, (byte)Gb, (byte)Bb);
-                SetTextBlock(Data1_4BTexDataUnit, DisplayData2[1], (byte)Rb, (byte)Gb, (byte)Bb);
+                SetTextBlock(Data1_4BTexTitle, DisplayTitle2, Rb, Gb, Bb);
+                SetTextBlock(Data1_4BTexData, DisplayData2[0], Rb, Gb, Bb);
+                SetTextBlock(Data1_4BTexDataUnit, DisplayData2[1], Rb, Gb, Bb);
 
-                SetTextBlock(Data1_4CTexTitle, DisplayTitle3, (byte)Rc, (byte)Gc, (byte)Bc);
-                SetTextBlock(Data1_4CTexData, DisplayData3[0], (byte)Rc, (byte)Gc, (byte)Bc);
-                SetTextBlock(Data1_4CTexDataUnit, DisplayData3[1], (byte)Rc, (byte)Gc, (byte)Bc);
+                SetTextBlock(Data1_4CTexTitle, DisplayTitle3, Rc, Gc, Bc);
+                SetTextBlock(Data1_4CTexData, DisplayData3[0], Rc, Gc, Bc);
+                SetTextBlock(Data1_4CTexDataUnit, DisplayData3[1], Rc, Gc, Bc);
 
-                SetTextBlock(Data1_4DTexTitle, DisplayTitle4, (byte)Rd, (byte)Gd, (byte)Bd);
-                SetTextBlock(Data1_4DTexData, DisplayData4[0], (byte)Rd, (byte)Gd, (byte)Bd);
-                SetTextBlock(Data1_4DTexDataUnit, DisplayData4[1], (byte)Rd, (byte)Gd, (byte)Bd);
+                SetTextBlock(Data1_4DTexTitle, DisplayTitle4, Rd, Gd, Bd);
+                SetTextBlock(Data1_4DTexData, DisplayData4[0], Rd, Gd, Bd);
+                SetTextBlock(Data1_4DTexDataUnit, DisplayData4[1], Rd, Gd, Bd);
 
                 DTitA = DisplayTitle1;
                 DDatA = DisplayData1[0];

@@ -95,7 +95,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                             if (image != null)
                             {
                                 // 將緩存的圖片設置到Image上
-                                image.Source = (ImageSource)imageCacheItem.Thumbnail;
+                                image.Source = imageCacheItem.Thumbnail;
                             }
                         }
                         radioButton.ToolTip = $"Filename: {Path.GetFileName(filePath)}\n" +
@@ -137,7 +137,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                             if (image != null)
                             {
                                 // 將緩存的圖片設置到Image上
-                                image.Source = (ImageSource)imageCacheItem.Thumbnail;
+                                image.Source = imageCacheItem.Thumbnail;
                             }
                         }
                     }
@@ -822,10 +822,10 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 radioButton.FontFamily = new FontFamily("Poppins");
                 radioButton.FontSize = 16.0;
                 radioButton.Foreground = (Brush)new BrushConverter().ConvertFromString("#C5BCBC");
-                radioButton.Content = (object)s;
+                radioButton.Content = s;
                 radioButton.Click += new RoutedEventHandler(this.RadioButton_ClickInfor);
-                radioButton.Tag = (object)No;
-                this.UniformGridCpuId_Data.Children.Add((UIElement)radioButton);
+                radioButton.Tag = No;
+                this.UniformGridCpuId_Data.Children.Add(radioButton);
             }
             LoadCPU_ID();
             // Cleared after the list is rebuilt and before SetInfor adds buttons, so button order

@@ -501,7 +501,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// </summary>
         private void SetInforNo(UsrData usrData)
         {
-            void SetUiInfor(int i, string s, byte r, byte h, byte l)
+            void SetUiInfor(int i, string s, byte r, byte g, byte b)
             {
                 // i is an entry No. It also serves as an index into UniformGridCpuId_Data and
                 // InformationUi_List, because both are built in No order starting at 0.
@@ -514,10 +514,10 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 TextBox_Infor.Text = s;
                 SliderInfor_R.Value = r;
                 TextBoxInfor_R.Text = r.ToString();
-                SliderInfor_G.Value = h;
-                TextBoxInfor_G.Text = h.ToString();
-                SliderInfor_B.Value = l;
-                TextBoxInfor_B.Text = l.ToString();
+                SliderInfor_G.Value = g;
+                TextBoxInfor_G.Text = g.ToString();
+                SliderInfor_B.Value = b;
+                TextBoxInfor_B.Text = b.ToString();
                 InformationUi_List_No = i;
                 if (InformationUi_List.Count > 0)
                 {
@@ -525,24 +525,24 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 }
             }
 
-            string s = usrData.InforName;
-            int i = usrData.InforDEVICE;
-            int l = usrData.InforSENSOR;
+            string name = usrData.InforName;
+            int device = usrData.InforDEVICE;
+            int sensor = usrData.InforSENSOR;
 
             foreach (var info in this.InformationUi_List)
             {
                 // Device and sensor must match before the name is compared, because several
                 // entries share one DriveName. CPU temperature and load both use CpuName.
-                if (i == info.Devices && l == info.Sensors)        //防止因include使用同樣DriveName放錯位置
+                if (device == info.Devices && sensor == info.Sensors)        //防止因include使用同樣DriveName放錯位置
                 {
                     // A saved entry with no name takes the DriveName of the first entry matching
-                    // device and sensor, or "---". s keeps that value for the rest of the loop.
-                    if (s == null)                                                
+                    // device and sensor, or "---". name keeps that value for the rest of the loop.
+                    if (name == null)                                                
                     {
-                        if (info.DriveName != null) {s = info.DriveName; } else { s = "---"; }
+                        if (info.DriveName != null) {name = info.DriveName; } else { name = "---"; }
 						
                     }
-                    if (s.Equals(info.DriveName))                       //正確位置
+                    if (name.Equals(info.DriveName))                       //正確位置
                     {
                         SetUiInfor(info.No, usrData.Title, usrData.R, usrData.G, usrData.B);
                         // 自動滾動到指定項目

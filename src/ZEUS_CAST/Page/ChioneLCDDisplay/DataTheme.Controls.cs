@@ -529,24 +529,24 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         public void Thread_FanIDxAll()
         {
             // 封裝的方法：獲取 usrData 的 Title
-            string FindName(UsrData usrData)
+            string GetTitle(UsrData usrData)
             {
                 return usrData.Title;
             }
 
             // 更新 TextBlock 的封裝方法
-            void SetTextBlock(TextBlock T1t, string T1s, byte R, byte G, byte B)
+            void SetTextBlock(TextBlock textBlock, string text, byte R, byte G, byte B)
             {
                 // Invoke is synchronous, so every field update makes this pass wait for the UI
                 // thread. A pass runs twelve of these for the four-slot layout.
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    T1t.Text = T1s;
+                    textBlock.Text = text;
                     // Alpha is fixed at 255, so user colours are always fully opaque.
-                    T1t.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, R, G, B));
+                    textBlock.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, R, G, B));
                     // An empty string collapses the block, so it takes no room in the centred
                     // stack.
-                    T1t.Visibility = T1s.Length == 0 ? Visibility.Collapsed : Visibility.Visible;
+                    textBlock.Visibility = text.Length == 0 ? Visibility.Collapsed : Visibility.Visible;
                 }));
             }
             // 初始化
@@ -756,7 +756,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             // and 0 or below updates neither.
             if (DataTheme_No == 1)
             {
-                string DisplayTitle = FindName(usrDataSs.usrDataA);
+                string DisplayTitle = GetTitle(usrDataSs.usrDataA);
                 string[] DisplayData = GetDisplayData(usrDataSs.usrDataA);
                 Ra = usrDataSs.usrDataA.R;
                 Ga = usrDataSs.usrDataA.G;
@@ -774,25 +774,25 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             }
             if (DataTheme_No > 1)
             {
-                string DisplayTitle1 = FindName(usrDataSs.usrDataA);
+                string DisplayTitle1 = GetTitle(usrDataSs.usrDataA);
                 string[] DisplayData1 = GetDisplayData(usrDataSs.usrDataA);
                 Ra = usrDataSs.usrDataA.R;
                 Ga = usrDataSs.usrDataA.G;
                 Ba = usrDataSs.usrDataA.B;
 
-                string DisplayTitle2 = FindName(usrDataSs.usrDataB);
+                string DisplayTitle2 = GetTitle(usrDataSs.usrDataB);
                 string[] DisplayData2 = GetDisplayData(usrDataSs.usrDataB);
                 Rb = usrDataSs.usrDataB.R;
                 Gb = usrDataSs.usrDataB.G;
                 Bb = usrDataSs.usrDataB.B;
 
-                string DisplayTitle3 = FindName(usrDataSs.usrDataC);
+                string DisplayTitle3 = GetTitle(usrDataSs.usrDataC);
                 string[] DisplayData3 = GetDisplayData(usrDataSs.usrDataC);
                 Rc = usrDataSs.usrDataC.R;
                 Gc = usrDataSs.usrDataC.G;
                 Bc = usrDataSs.usrDataC.B;
 
-                string DisplayTitle4 = FindName(usrDataSs.usrDataD);
+                string DisplayTitle4 = GetTitle(usrDataSs.usrDataD);
                 string[] DisplayData4 = GetDisplayData(usrDataSs.usrDataD);
                 Rd = usrDataSs.usrDataD.R;
                 Gd = usrDataSs.usrDataD.G;

@@ -917,8 +917,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             // The button's Tag holds the background number. A null Tag converts to 0.
-            int R_No = Convert.ToInt32(((System.Windows.Controls.Button)sender).Tag);
-            SetBkAPI(R_No);
+            SetBkAPI(Convert.ToInt32(((System.Windows.Controls.Button)sender).Tag));
         }
 
         /// <summary>

@@ -609,8 +609,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
             // HookNo 0 is read as "monitor not ready yet", -1 as "no hardware monitor", and any
             // other value as ready.
-            int Hook = cpuid.HookNo;
-            switch (Hook)
+            switch (cpuid.HookNo)
             {
                 case 0:
                     // HookNo is read again in 500 ms on the UI thread, which stays free meanwhile;

@@ -237,19 +237,19 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// <summary>
         /// Adds one tile to u: an 88x88 Grid with the thumbnail at index 0 and the delete button at
         /// index 1. S reads Children[1] as the delete button, so keep this order. i 1 wires the
-        /// image handlers, i 2 the video handlers, and any other value wires none. Pn is the file
+        /// image handlers, i 2 the video handlers, and any other value wires none. filePath is the file
         /// path and is stored in both buttons' Tag.
         /// </summary>
-        private void BkUi(UniformGrid u,Image image,int i,string Pn,bool b=false)
+        private void BkUi(UniformGrid u,Image image,int i,string filePath,bool b=false)
         {
             RadioButton radioButton = new RadioButton();
             radioButton.Style = (Style)FindResource("RadioButton-LCD-LISTImage");
 
             // 將 filePath 儲存再 Tag 中
-            radioButton.Tag = Pn;
+            radioButton.Tag = filePath;
             // Paths containing "Default_" anywhere get the DeleteNull style. The delete handlers
             // also refuse file names starting with "Default_".
-            bool s = !(Pn.IndexOf("Default_") == -1);
+            bool isDefault = !(filePath.IndexOf("Default_") == -1);
             if (i == 1)
             {
                 radioButton.Click += RadioButton_Click_BkImg;
@@ -263,8 +263,8 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             
             RadioButton radioButton2 = new RadioButton();
             radioButton2.Style = (Style)FindResource("RadioButton-LCD-LISTImageDelete");
-            radioButton2.Tag = Pn;
-            if (s)
+            radioButton2.Tag = filePath;
+            if (isDefault)
             {
                 radioButton2.Style = (Style)FindResource("RadioButton-LCD-LISTImageDeleteNull");
             }
@@ -288,7 +288,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             }
             image.MouseLeftButtonUp += delegate (object sender, MouseButtonEventArgs e)
             {
-                Image_Click(sender, e, Pn);
+                Image_Click(sender, e, filePath);
             };
 
             
@@ -312,7 +312,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             // later replaces it with the name and dimensions.
             if (string.IsNullOrEmpty(radioButton.ToolTip?.ToString()))
             {
-                radioButton.ToolTip = $"Filename: {Path.GetFileName(Pn)}";
+                radioButton.ToolTip = $"Filename: {Path.GetFileName(filePath)}";
             }
             u.Children.Add(radioButton);
         }
@@ -377,7 +377,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// </summary>
         public void RadioButtonChecke(RadioButton R,int i)
         {
-            bool s = !(R.Tag.ToString().IndexOf("Default") == -1);
+            bool isDefault = !(R.Tag.ToString().IndexOf("Default") == -1);
             Grid? Gr;
             Gr = (Grid)R.Content;
             if(Gr == null) { return; }
@@ -387,7 +387,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             // The tile's own delete handler is off while it is locked and back on when unlocked.
             RoutedEventHandler delete = UniformGrid_Img.Children.Contains(R) ? new RoutedEventHandler(RadioButton_Click_DeleteImg) : RadioButton_Click_DeleteMp4;
             R_Del.Click -= delete;
-            if (i==1& !s)
+            if (i==1& !isDefault)
             {
                 R.IsChecked = false;
                 R_Del.Style = (Style)FindResource("RadioButton-LCD-LISTImageDelete");

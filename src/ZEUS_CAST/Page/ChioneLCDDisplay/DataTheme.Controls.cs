@@ -188,7 +188,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             inforPanel.Children.Add(RectangleInfor_RGB);
 
             Slider_Color2 = new Slider();
-            Slider_Color2.ValueChanged += Slider_Color3_H_ValueChanged;
+            Slider_Color2.ValueChanged += Slider_Color2_H_ValueChanged;
             inforPanel.Children.Add(Slider_Color2);
 
             SliderInfor_R = new Slider { Minimum = 0, Maximum = 255 };
@@ -210,7 +210,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             inforPanel.Children.Add(TextBoxInfor_B);
 
             Button inforButton = new Button { Content = "Save" };
-            inforButton.Click += Button_MouseDownInfor;
+            inforButton.Click += Button_ClickInfor;
             inforPanel.Children.Add(inforButton);
 
             TabItem1.Content = inforPanel;
@@ -397,7 +397,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// The hue slider: its whole range is one turn of the colour wheel at full brightness. It
         /// sets the R, G and B sliders, then shows the colour once.
         /// </summary>
-        private void Slider_Color3_H_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void Slider_Color2_H_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = (Slider)sender;
             InforColorH = (e.NewValue - slider.Minimum) / (slider.Maximum - slider.Minimum) * 360.0;
@@ -437,7 +437,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// Save: the picked reading, the title and the colour go into the edited panel, and the
         /// settings file is written. The list shows the new title from the next pass on.
         /// </summary>
-        private void Button_MouseDownInfor(object sender, RoutedEventArgs e)
+        private void Button_ClickInfor(object sender, RoutedEventArgs e)
         {
             if (usrDataSs == null || InformationUi_List_No >= InformationUi_List.Count)
             {

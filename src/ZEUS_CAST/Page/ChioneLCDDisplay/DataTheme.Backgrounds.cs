@@ -627,7 +627,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             // queued items, so requests do not pile up.
             if (this._messenger != null && this._messenger.Status() && this._messenger.GetQueueCount() < 2 )
 			{
-                Thread_FanIDxAll();
+                RunSensorPass();
             }
                         
             this.bBusyProcess = false;

@@ -526,7 +526,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// slots to the preview. It returns early when cpuid cannot be initialised or CpuRun is
         /// off.
         /// </summary>
-        public void Thread_FanIDxAll()
+        public void RunSensorPass()
         {
             // 封裝的方法：獲取 usrData 的 Title
             string GetTitle(UsrData usrData)

@@ -352,16 +352,16 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             UsrBackPath = s;
             Console.WriteLine("radioButtonOd "+s);
             PlayBGFile(s, nLCDDisplayWidth, nLCDDisplayHeight);
-            int i;
+            int backSort;
             // Only a ".mp4" extension, in any case, is stored as 2. Every other extension is
             // stored as 1.
-            if (System.IO.Path.GetExtension(s).ToLower().Equals(".mp4")) {i=2;} else {i = 1;}
+            if (System.IO.Path.GetExtension(s).ToLower().Equals(".mp4")) {backSort=2;} else {backSort = 1;}
             // DataTheme_No picks one of four slots. A value outside 1 to 4 changes no slot, but
             // the file is still rewritten.
-            if (DataTheme_No == 1) { classDisplay.usrDataS1.UsrBackSort = i; classDisplay.usrDataS1.UsrBackPath = s; }
-            if (DataTheme_No == 2) { classDisplay.usrDataS2.UsrBackSort = i; classDisplay.usrDataS2.UsrBackPath = s; }
-            if (DataTheme_No == 3) { classDisplay.usrDataS3.UsrBackSort = i; classDisplay.usrDataS3.UsrBackPath = s; }
-            if (DataTheme_No == 4) { classDisplay.usrDataS4.UsrBackSort = i; classDisplay.usrDataS4.UsrBackPath = s; }
+            if (DataTheme_No == 1) { classDisplay.usrDataS1.UsrBackSort = backSort; classDisplay.usrDataS1.UsrBackPath = s; }
+            if (DataTheme_No == 2) { classDisplay.usrDataS2.UsrBackSort = backSort; classDisplay.usrDataS2.UsrBackPath = s; }
+            if (DataTheme_No == 3) { classDisplay.usrDataS3.UsrBackSort = backSort; classDisplay.usrDataS3.UsrBackPath = s; }
+            if (DataTheme_No == 4) { classDisplay.usrDataS4.UsrBackSort = backSort; classDisplay.usrDataS4.UsrBackPath = s; }
             // The whole classDisplay is written, so all four slots are saved every time.
             FileWrite(Appl + UsrFile, classDisplay);
             Console.WriteLine($"S1 {classDisplay.usrDataS1.UsrBackSort} {classDisplay.usrDataS1.UsrBackPath}");

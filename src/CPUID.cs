@@ -152,16 +152,16 @@ public class CPUID
         Thread.Sleep(1000);
         Close();
         Thread.Sleep(1000);
-        // The field i starts at 1, so after the first failed start one more Init is attempted;
+        // initRetriesLeft starts at 1, so after the first failed start one more Init is attempted;
         // once it reaches 0 a further failure only logs and closes.
-        if (i > 0)
+        if (initRetriesLeft > 0)
         {
             GallaRo.Log.Info("ZEUS CAST: CPUID Init2");
             Init();
-            i--;
+            initRetriesLeft--;
         }
     }
-    int i = 1;
+    int initRetriesLeft = 1;
     /// <summary>
     /// Runs on its own thread from Init. A failed first pSDK.Init gets up to two more tries, with a
     /// 2000 ms wait between them, before the error path runs.

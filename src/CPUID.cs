@@ -801,8 +801,7 @@ public class CPUID
     /// </summary>
     private static SENSOR_T Get_Sensor_number2(int de, int Sn)
     {
-        SENSOR_T SENSOR_T = new SENSOR_T(Sn, pSDK.GetNumberOfSensors(de, Sn));
-        return SENSOR_T;
+        return new SENSOR_T(Sn, pSDK.GetNumberOfSensors(de, Sn));
     }
 
 

@@ -810,18 +810,18 @@ public class CPUID
     /// Each drive adds one temperature and one utilisation entry to both the single-reading lists
     /// and the SENSOR2 lists, all starting at sensor index 0.
     /// </summary>
-    private void devices_msi_af_Command_drive(DEVICE dEVICE)
+    private void devices_msi_af_Command_drive(DEVICE device)
     {
         SENSOR sensorTEM = new SENSOR();
         SENSOR sensorUTI = new SENSOR();
 
-        sensorTEM.deviceIndex = dEVICE.deviceIndex;
-        sensorTEM.deviceName = dEVICE.deviceName;
+        sensorTEM.deviceIndex = device.deviceIndex;
+        sensorTEM.deviceName = device.deviceName;
         sensorTEM.sensorClass = 8192;
         sensorTEM.sensorIndex = 0;
         sensorTEM.sensorValueUnit = Temperature;
 
-        sensorUTI.deviceIndex = dEVICE.deviceIndex;
+        sensorUTI.deviceIndex = device.deviceIndex;
         sensorUTI.sensorClass = 57344;
         sensorUTI.sensorIndex = 0;
         sensorUTI.sensorValueUnit = "%";
@@ -834,13 +834,13 @@ public class CPUID
         SENSOR2 sensorTEM2 = new SENSOR2();
         SENSOR2 sensorUTI2 = new SENSOR2();
 
-        sensorTEM2.deviceIndex = dEVICE.deviceIndex;
-        sensorTEM2.deviceName = dEVICE.deviceName;
+        sensorTEM2.deviceIndex = device.deviceIndex;
+        sensorTEM2.deviceName = device.deviceName;
         sensorTEM2.sensorClass = 8192;
         sensorTEM2.sensorIndex = 0;
         sensorTEM2.sensorValueUnit = Temperature;
 
-        sensorUTI2.deviceIndex = dEVICE.deviceIndex;
+        sensorUTI2.deviceIndex = device.deviceIndex;
         sensorUTI2.sensorClass = 57344;
         sensorUTI2.sensorIndex = 0;
         sensorUTI2.sensorValueUnit = "%";
@@ -853,13 +853,13 @@ public class CPUID
     }
 
 
-    private void devices_msi_af_Command_memory(DEVICE dEVICE)
+    private void devices_msi_af_Command_memory(DEVICE device)
     {
 
         SENSOR sensorTEM = new SENSOR();
 
-        sensorTEM.deviceIndex = dEVICE.deviceIndex;
-        sensorTEM.deviceName = dEVICE.deviceName;
+        sensorTEM.deviceIndex = device.deviceIndex;
+        sensorTEM.deviceName = device.deviceName;
         sensorTEM.sensorClass = 8192;
         sensorTEM.sensorIndex = 0;
         sensorTEM.sensorValueUnit = Temperature;
@@ -872,15 +872,15 @@ public class CPUID
     /// <summary>
     /// Fills the shared mainboard fields; a second mainboard device would overwrite them.
     /// </summary>
-    private void devices_msi_af_Command_mainboard(DEVICE dEVICE)
+    private void devices_msi_af_Command_mainboard(DEVICE device)
     {
-        sENSORmbTEM.deviceIndex = dEVICE.deviceIndex;
-        sENSORmbTEM.deviceName = dEVICE.deviceName;
+        sENSORmbTEM.deviceIndex = device.deviceIndex;
+        sENSORmbTEM.deviceName = device.deviceName;
         sENSORmbTEM.sensorClass = 8192;
         sENSORmbTEM.sensorIndex = 0;
         sENSORmbTEM.sensorValueUnit = Temperature;
 
-        sENSORmbUTI.deviceIndex = dEVICE.deviceIndex;
+        sENSORmbUTI.deviceIndex = device.deviceIndex;
         sENSORmbUTI.sensorClass = 57344;
         sENSORmbUTI.sensorIndex = 0;
         sENSORmbUTI.sensorValueUnit = "%";
@@ -891,30 +891,30 @@ public class CPUID
     /// Each GPU adds one entry to each GPU list, so the lists keep the sorted device order and stay
     /// the same length.
     /// </summary>
-    private void devices_msi_af_Command_gpu(DEVICE dEVICE)
+    private void devices_msi_af_Command_gpu(DEVICE device)
     {
         SENSOR sensorTEM = new SENSOR();
         SENSOR sensorUTI = new SENSOR();
         SENSOR sensorCLO = new SENSOR();
         SENSOR sensorVOL = new SENSOR();
 
-        sensorTEM.deviceIndex = dEVICE.deviceIndex;
-        sensorTEM.deviceName = dEVICE.deviceName;
+        sensorTEM.deviceIndex = device.deviceIndex;
+        sensorTEM.deviceName = device.deviceName;
         sensorTEM.sensorClass = 8192;
         sensorTEM.sensorIndex = 0;
         sensorTEM.sensorValueUnit = Temperature;
 
-        sensorUTI.deviceIndex = dEVICE.deviceIndex;
+        sensorUTI.deviceIndex = device.deviceIndex;
         sensorUTI.sensorClass = 57344;
         sensorUTI.sensorIndex = 0;
         sensorUTI.sensorValueUnit = "%";
 
-        sensorCLO.deviceIndex = dEVICE.deviceIndex;
+        sensorCLO.deviceIndex = device.deviceIndex;
         sensorCLO.sensorClass = 61440;
         sensorCLO.sensorIndex = 0;
         sensorCLO.sensorValueUnit = "MHz";
 
-        sensorVOL.deviceIndex = dEVICE.deviceIndex;
+        sensorVOL.deviceIndex = device.deviceIndex;
         sensorVOL.sensorClass = 4096;
         sensorVOL.sensorIndex = 0;
         sensorVOL.sensorValueUnit = "V";
@@ -927,7 +927,7 @@ public class CPUID
 
         SENSOR2 sensorCLO2 = new SENSOR2();
 
-        sensorCLO2.deviceIndex = dEVICE.deviceIndex;
+        sensorCLO2.deviceIndex = device.deviceIndex;
         sensorCLO2.sensorClass = 61440;
         sensorCLO2.sensorIndex = 0;
         sensorCLO2.sensorValueUnit = "MHz";
@@ -939,40 +939,40 @@ public class CPUID
     /// Fills the shared processor fields; called once per processor device, each call overwriting
     /// the previous one.
     /// </summary>
-    private void devices_msi_af_Command_processor(DEVICE dEVICE)
+    private void devices_msi_af_Command_processor(DEVICE device)
     {
-        sENSORcpuTEM.deviceIndex = dEVICE.deviceIndex;
-        sENSORcpuTEM.deviceName = dEVICE.deviceName;
+        sENSORcpuTEM.deviceIndex = device.deviceIndex;
+        sENSORcpuTEM.deviceName = device.deviceName;
         sENSORcpuTEM.sensorClass = 8192;
         sENSORcpuTEM.sensorIndex = 0;
         sENSORcpuTEM.sensorValueUnit = Temperature;
 
-        sENSORcpuUTI.deviceIndex = dEVICE.deviceIndex;
+        sENSORcpuUTI.deviceIndex = device.deviceIndex;
         sENSORcpuUTI.sensorClass = 57344;
         sENSORcpuUTI.sensorIndex = 0;
         sENSORcpuUTI.sensorValueUnit = "%";
 
-        sENSORcpuCLO.deviceIndex = dEVICE.deviceIndex;
+        sENSORcpuCLO.deviceIndex = device.deviceIndex;
         sENSORcpuCLO.sensorClass = 61440;
         sENSORcpuCLO.sensorIndex = 0;
         sENSORcpuCLO.sensorValueUnit = "MHz";
 
-        sENSORcpuPOW.deviceIndex = dEVICE.deviceIndex;
+        sENSORcpuPOW.deviceIndex = device.deviceIndex;
         sENSORcpuPOW.sensorClass = 20480;
         sENSORcpuPOW.sensorIndex = 0;
         sENSORcpuPOW.sensorValueUnit = "W";
 
-        sENSORcpuVOL.deviceIndex = dEVICE.deviceIndex;
+        sENSORcpuVOL.deviceIndex = device.deviceIndex;
         sENSORcpuVOL.sensorClass = 4096;
         sENSORcpuVOL.sensorIndex = 0;
         sENSORcpuVOL.sensorValueUnit = "V";
 
-        sENSORcpuCLO2.deviceIndex = dEVICE.deviceIndex;
+        sENSORcpuCLO2.deviceIndex = device.deviceIndex;
         sENSORcpuCLO2.sensorClass = 61440;
         sENSORcpuCLO2.sensorIndex = 0;
         sENSORcpuCLO2.sensorValueUnit = "MHz";
 
-        sENSORcpuVOL2.deviceIndex = dEVICE.deviceIndex;
+        sENSORcpuVOL2.deviceIndex = device.deviceIndex;
         sENSORcpuVOL2.sensorClass = 4096;
         sENSORcpuVOL2.sensorIndex = 0;
         sENSORcpuVOL2.sensorValueUnit = "V";

@@ -503,7 +503,7 @@ public class CPUID
             int numSen = pSDK.GetNumberOfSensors(devIn, senCl);
 
 
-            var Ls = new SENSOR();
+            var sensor = new SENSOR();
             for (int senIn = 0; senIn < numSen; senIn++)
             {
                 // The out-values are shared by all local readers, so they are cleared here to keep
@@ -516,24 +516,24 @@ public class CPUID
                 fMaxValue = 0;
                 if (pSDK.GetSensorInfos(devIn, senIn, senCl, ref sensor_id, ref sensorname, ref iValue, ref fValue, ref fMinValue, ref fMaxValue) && fValue > (-CPUIDSDK.MAX_FLOAT))
                 {
-                    Ls = new SENSOR();
+                    sensor = new SENSOR();
 
-                    Ls.deviceIndex = devIn;
-                    Ls.deviceName = devName;
+                    sensor.deviceIndex = devIn;
+                    sensor.deviceName = devName;
 
-                    Ls.sensorClass = senCl;
-                    Ls.sensorIndex = senIn;
-                    Ls.sensorName = sensorname;
-                    Ls.Value = fValue;
+                    sensor.sensorClass = senCl;
+                    sensor.sensorIndex = senIn;
+                    sensor.sensorName = sensorname;
+                    sensor.Value = fValue;
                     if (FanMode == 0)
                     {
-                        Ls.sensorValueUnit = "RPM";
-                        GetListSensorFan.Add(Ls);
+                        sensor.sensorValueUnit = "RPM";
+                        GetListSensorFan.Add(sensor);
                     }
                     if (FanMode == 1)
                     {
-                        Ls.sensorValueUnit = "%";
-                        GetListSensorFanPWM.Add(Ls);
+                        sensor.sensorValueUnit = "%";
+                        GetListSensorFanPWM.Add(sensor);
                     }
                 }
             }

@@ -750,15 +750,15 @@ public class CPUID
         // SDK order.
         CgetList = CgetList.OrderBy(o => o.deviceClass).ThenBy(o => o.deviceIndex).ToList();
 
-        int stemp = 0, iii = 0;
+        int lastClass = 0, countInClass = 0;
         foreach (var v in CgetList)
         {
-            if (stemp != v.deviceClass) { iii = 1; stemp = (int)v.deviceClass; }
+            if (lastClass != v.deviceClass) { countInClass = 1; lastClass = (int)v.deviceClass; }
             else
             {
-                iii++;
+                countInClass++;
             }
-            v.deviceClassTotal = iii;
+            v.deviceClassTotal = countInClass;
         }
 
         ListDevice = CgetList;

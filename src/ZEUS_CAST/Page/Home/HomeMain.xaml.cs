@@ -229,7 +229,7 @@ namespace ZEUS_CAST.Page.Home
                         {
                             // Expects the utilization list to have at least as many entries as the
                             // temperature list. Only the first three GPUs are drawn.
-                            CPUID.SENSOR GPU = Lgpuutil[countgpu];
+                            CPUID.SENSOR gpuuti = Lgpuutil[countgpu];
                             if (countgpu == 0)
                             {
                                 // A non-zero global value replaces the first GPU's sensor
@@ -237,21 +237,21 @@ namespace ZEUS_CAST.Page.Home
                                 if (cpuid.getGlobalVal != 0)
                                 {
                                     float gpuT = cpuid.getGlobalVal;
-                                    Up_Home_PcID(this.GPU, GPU.Value.ToString("0.0") + "%", gpuT, item.deviceName);
+                                    Up_Home_PcID(this.GPU, gpuuti.Value.ToString("0.0") + "%", gpuT, item.deviceName);
                                 }
                                 else
                                 {
-                                    Up_Home_PcID(this.GPU, GPU.Value.ToString("0.0") + "%", item.Value, item.deviceName);
+                                    Up_Home_PcID(this.GPU, gpuuti.Value.ToString("0.0") + "%", item.Value, item.deviceName);
                                 }
                             }
                             if (countgpu == 1)
                             {
-                                Up_Home_PcID(this.GPU2, GPU.Value.ToString("0.0") + "%", item.Value, item.deviceName);
+                                Up_Home_PcID(this.GPU2, gpuuti.Value.ToString("0.0") + "%", item.Value, item.deviceName);
                                 Console.WriteLine("Test____Home Main GPU2 gpu value is : {0} ", item.Value);
                             }
                             if (countgpu == 2)
                             {
-                                Up_Home_PcID(this.GPU3, GPU.Value.ToString("0.0") + "%", item.Value, item.deviceName);
+                                Up_Home_PcID(this.GPU3, gpuuti.Value.ToString("0.0") + "%", item.Value, item.deviceName);
                                 Console.WriteLine("Test____Home Main GPU3 gpu value is : {0} ", item.Value);
                             }
                             countgpu++;

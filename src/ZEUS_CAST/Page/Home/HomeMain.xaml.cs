@@ -236,8 +236,7 @@ namespace ZEUS_CAST.Page.Home
                                 // temperature.
                                 if (cpuid.getGlobalVal != 0)
                                 {
-                                    float gpuT = cpuid.getGlobalVal;
-                                    Up_Home_PcID(this.GPU, gpuuti.Value.ToString("0.0") + "%", gpuT, item.deviceName);
+                                    Up_Home_PcID(this.GPU, gpuuti.Value.ToString("0.0") + "%", cpuid.getGlobalVal, item.deviceName);
                                 }
                                 else
                                 {

@@ -166,7 +166,7 @@ namespace ZEUS_CAST.Page.Home
             {
 
                 cpuid = (CPUID)Application.Current.Properties["cpuid"];
-                CpuInit = (h == 1) ? true : false;
+                CpuInit = (h == 1);
                 Cpuid(true);
             }
         }

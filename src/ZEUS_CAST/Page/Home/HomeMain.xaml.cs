@@ -39,7 +39,7 @@ namespace ZEUS_CAST.Page.Home
         /// <summary>
         /// Celsius threshold at or above which a reading is drawn in the hot colours.
         /// </summary>
-        int TemHeight = 80;
+        int TemHigh = 80;
         string Temperature_C = "°C";
         string Temperature_F = "°F";
         public HomeMain()
@@ -282,8 +282,8 @@ namespace ZEUS_CAST.Page.Home
                 id.NameId = N;
                 // The threshold is checked against the Celsius value, so the colour change does
                 // not depend on the unit shown.
-                id.ColorF = (Color)ColorConverter.ConvertFromString(T >= TemHeight ? "#FFCD00" : "#EADF8C");
-                id.ColorE = (Color)ColorConverter.ConvertFromString(T >= TemHeight ? "#F12000" : "#FFCD00");
+                id.ColorF = (Color)ColorConverter.ConvertFromString(T >= TemHigh ? "#FFCD00" : "#EADF8C");
+                id.ColorE = (Color)ColorConverter.ConvertFromString(T >= TemHigh ? "#F12000" : "#FFCD00");
             }
             ));
         }

@@ -11,7 +11,7 @@ namespace ZEUS_CAST.Class
         {
             // Integer division truncates toward zero, so 37 gives 333/5 = 66, plus 32 = 98.
             // Negative inputs also truncate, so -3 gives -27/5 = -5, plus 32 = 27.
-            return (Convert.ToInt32((c * 9) / 5 +32));
+            return (c * 9) / 5 + 32;
         }
 
     }

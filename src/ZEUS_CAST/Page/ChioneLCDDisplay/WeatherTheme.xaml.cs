@@ -310,14 +310,14 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 // Kept so the MediaEnded handler can reload the same clip when it loops.
                 strWeatherBGFile = videoPath;
                 backgroundMediaViewer.Source = new Uri(videoPath, UriKind.Relative);
-                backgroundMediaViewer.MediaEnded -= backgroundMediaElement_MediaEnded;
-                backgroundMediaViewer.MediaEnded += backgroundMediaElement_MediaEnded;
+                backgroundMediaViewer.MediaEnded -= backgroundMediaViewer_MediaEnded;
+                backgroundMediaViewer.MediaEnded += backgroundMediaViewer_MediaEnded;
 
                 backgroundMediaViewer.Play();
             }
         }
 
-        private void backgroundMediaElement_MediaEnded(object sender, RoutedEventArgs e)
+        private void backgroundMediaViewer_MediaEnded(object sender, RoutedEventArgs e)
         {
             // Rewinds and reassigns the same source before Play, so the chosen clip loops
             // endlessly after it ends.

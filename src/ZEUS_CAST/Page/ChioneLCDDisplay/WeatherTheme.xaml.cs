@@ -29,7 +29,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         string strWeatherAPIKey = "YOUR_OPENWEATHERMAP_API_KEY";
         GallaRo.SyraRexRegSettingsManager settingsManager;
 
-        public int currentIndex = 0;
+        public int locationIndex = 0;
 
         private GASerialControl.SerialMessenger _messenger;
         private List<City> cities;
@@ -121,7 +121,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             if (settingsManager != null)
             {
                 // Defaults to the first location when the registry value is absent.
-                currentIndex = settingsManager.GetDWordValue("Location") ?? 0;
+                locationIndex = settingsManager.GetDWordValue("Location") ?? 0;
                 // Replaces the built-in placeholder key with the one saved in the registry.
                 strWeatherAPIKey = settingsManager.GetStringValue("WeatherAPIKey");
             }

@@ -235,8 +235,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
                 if (city != null)
                 {
-                    string apiKey = strWeatherAPIKey;
-                    string url = $"http://api.openweathermap.org/data/2.5/weather?id={city.id}&appid={apiKey}&units=metric";
+                    string url = $"http://api.openweathermap.org/data/2.5/weather?id={city.id}&appid={strWeatherAPIKey}&units=metric";
 
                     try
                     {

@@ -312,12 +312,9 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
 
                                 if (myFWInfoData.Version != null)
                                 {
-                                    string APVersion = myFWInfoData.Version.App ?? "Unknown";
-                                    string FWVersion = myFWInfoData.Version.Firmware ?? "Unknown";
-                                    string HWVersion = myFWInfoData.Version.Hardware ?? "Unknown";
-                                    APVerText.Text = APVersion;
-                                    FWVerText.Text = FWVersion;
-                                    HWVerText.Text = HWVersion;
+                                    APVerText.Text = myFWInfoData.Version.App ?? "Unknown";
+                                    FWVerText.Text = myFWInfoData.Version.Firmware ?? "Unknown";
+                                    HWVerText.Text = myFWInfoData.Version.Hardware ?? "Unknown";
                                 }
 
                                 var attribute = myFWInfoData.Attribute;

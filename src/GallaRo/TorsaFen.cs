@@ -91,17 +91,17 @@ namespace GallaRo
 
         public bool IsRunning()
         {
-            bool retVar = false;
+            bool isRunning = false;
 
             if (videoSource != null)
             {
                 if (videoSource.IsRunning)
                 {
-                   retVar = true;
+                   isRunning = true;
                 }
             }
 
-            return retVar;
+            return isRunning;
         }
 
     }

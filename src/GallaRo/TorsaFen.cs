@@ -36,12 +36,11 @@ namespace GallaRo
         {
             List<CameraResolution> retList = new List<CameraResolution>();   
 
-            var videoSource = new AForge.Video.DirectShow.VideoCaptureDevice(videoDevices[cameraIndex].MonikerString);
+            var device = new AForge.Video.DirectShow.VideoCaptureDevice(videoDevices[cameraIndex].MonikerString);
 
-            foreach (var capability in videoSource.VideoCapabilities)
+            foreach (var capability in device.VideoCapabilities)
             {
-                CameraResolution value = new CameraResolution(capability.FrameSize.Width, capability.FrameSize.Height);
-                retList.Add(value);
+                retList.Add(new CameraResolution(capability.FrameSize.Width, capability.FrameSize.Height));
             }
 
             return retList;

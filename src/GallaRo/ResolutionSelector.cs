@@ -35,7 +35,7 @@ namespace GallaRo
                 .ThenByDescending(res => res.TotalPixels) // Then, prioritize larger resolutions
                 .First();
 
-            return ((int)bestOption.Resolution.Width, (int)bestOption.Resolution.Height);
+            return (bestOption.Resolution.Width, bestOption.Resolution.Height);
         }
     }
 }

@@ -102,13 +102,13 @@ namespace GallaRo
         public static void DrawTick(Graphics g, double angle, double startRadius, double endRadius, float thickness, Brush brush, int LCDWidth = 480, int LCDHeight = 480)
         {
             int width = LCDWidth;
-            int heigth = LCDHeight;
+            int height = LCDHeight;
 
             // width / 2 is integer division, so an odd width centres half a pixel to the left.
             double xStart = width / 2 + startRadius * Math.Cos(angle);
-            double yStart = heigth / 2 + startRadius * Math.Sin(angle);
+            double yStart = height / 2 + startRadius * Math.Sin(angle);
             double xEnd = width / 2 + endRadius * Math.Cos(angle);
-            double yEnd = heigth / 2 + endRadius * Math.Sin(angle);
+            double yEnd = height / 2 + endRadius * Math.Sin(angle);
             using Pen pen = new Pen(brush, thickness);
             g.DrawLine(pen, (float)xStart, (float)yStart, (float)xEnd, (float)yEnd);
         }

@@ -165,8 +165,8 @@ namespace GallaRo
         /// </summary>
         public static void DrawTaperedHand(Graphics g, double fraction, int length, Brush brush, int startWidth, int endWidth, int LCDWidth = 480, int LCDHeight = 480, int baseExtension = 0)
         {
-            int width = LCDWidth / 2;
-            int height = LCDHeight / 2;   
+            int centerX = LCDWidth / 2;
+            int centerY = LCDHeight / 2;   
 
             // fraction 0 maps to -PI/2, which points up on screen. Example: fraction 0.25 gives 0,
             // pointing right.
@@ -180,7 +180,7 @@ namespace GallaRo
             float sin = (float)Math.Sin(angle);
 
             // Fixed end point, but different widths at start
-            PointF endPoint = new PointF(width + (float)(length * Math.Cos(angle)), height + (float)(length * Math.Sin(angle)));
+            PointF endPoint = new PointF(centerX + (float)(length * Math.Cos(angle)), centerY + (float)(length * Math.Sin(angle)));
 
             // These give the point baseExtension px behind the centre. Adding them below moves the
             // base back past the centre, so a positive extension gives a tail.
@@ -188,16 +188,16 @@ namespace GallaRo
             float dynamicBaseY = (float)(baseExtension * Math.Sin(angle + Math.PI));
 
             // Base (wider end)
-            points[0] = new PointF(width - sin * startWidth + dynamicBaseX, height + cos * startWidth + dynamicBaseY); // Left base
-            points[1] = new PointF(width + sin * startWidth + dynamicBaseX, height - cos * startWidth + dynamicBaseY); // Right base
+            points[0] = new PointF(centerX - sin * startWidth + dynamicBaseX, centerY + cos * startWidth + dynamicBaseY); // Left base
+            points[1] = new PointF(centerX + sin * startWidth + dynamicBaseX, centerY - cos * startWidth + dynamicBaseY); // Right base
             // points[2] and points[5] return to the centre width, so the tail and the hand share
             // one outline. With baseExtension 0, points 0/5 and 1/2 coincide.
-            points[2] = new PointF(width + sin * startWidth, height - cos * startWidth);
+            points[2] = new PointF(centerX + sin * startWidth, centerY - cos * startWidth);
 
             // Tip (thinner at the end)
             points[3] = new PointF(endPoint.X + sin * endWidth, endPoint.Y - cos * endWidth); // Right tip
             points[4] = new PointF(endPoint.X - sin * endWidth, endPoint.Y + cos * endWidth); // Left tip
-            points[5] = new PointF(width - sin * startWidth, height + cos * startWidth);
+            points[5] = new PointF(centerX - sin * startWidth, centerY + cos * startWidth);
 
             // Draw filled polygon
             using (GraphicsPath path = new GraphicsPath())

@@ -177,13 +177,13 @@ namespace GallaRo
         /// </summary>
         public static void DrawTaperedHand(Graphics g, double fraction, int length, Brush brush, int startWidth, int endWidth, int LCDWidth = 480, int LCDHeight = 480 )
         {
-            int width = LCDWidth / 2;
-            int height = LCDHeight / 2;
+            int centerX = LCDWidth / 2;
+            int centerY = LCDHeight / 2;
 
             // fraction 0 points straight up. Example: 0.5 gives PI/2, which points down on screen.
             double angle = (fraction * 2 * Math.PI) - (Math.PI / 2);
 
-            PointF endPoint = new PointF(width + (float)(length * Math.Cos(angle)), height + (float)(length * Math.Sin(angle)));
+            PointF endPoint = new PointF(centerX + (float)(length * Math.Cos(angle)), centerY + (float)(length * Math.Sin(angle)));
             PointF[] points = new PointF[4]; // Four points: base left, base right, tip right, tip left
 
             // Calculate perpendicular width offsets
@@ -191,8 +191,8 @@ namespace GallaRo
             float sin = (float)Math.Sin(angle);
 
             // Base (wider end)
-            points[0] = new PointF(width - sin * startWidth, height + cos * startWidth); // Left base
-            points[1] = new PointF(width + sin * startWidth, height - cos * startWidth); // Right base
+            points[0] = new PointF(centerX - sin * startWidth, centerY + cos * startWidth); // Left base
+            points[1] = new PointF(centerX + sin * startWidth, centerY - cos * startWidth); // Right base
 
             // Tip (thinner at the end)
             points[2] = new PointF(endPoint.X + sin * endWidth, endPoint.Y - cos * endWidth); // Right tip
@@ -212,8 +212,8 @@ namespace GallaRo
         /// </summary>
         public static void DrawTaperedHand(Graphics g, double fraction, int length, Brush brush, int startWidth, int endWidth, int LCDWidth = 480, int LCDHeight=480, int baseExtension = 0)
         {
-            int width = LCDWidth / 2;
-            int height = LCDHeight / 2;
+            int centerX = LCDWidth / 2;
+            int centerY = LCDHeight / 2;
 
             double angle = (fraction * 2 * Math.PI) - (Math.PI / 2);
 
@@ -225,22 +225,22 @@ namespace GallaRo
             float sin = (float)Math.Sin(angle);
 
             // Fixed end point, but different widths at start
-            PointF endPoint = new PointF(width + (float)(length * Math.Cos(angle)), height + (float)(length * Math.Sin(angle)));
+            PointF endPoint = new PointF(centerX + (float)(length * Math.Cos(angle)), centerY + (float)(length * Math.Sin(angle)));
 
             // Adding this offset to the base moves it backward past the centre by baseExtension px.
             float dynamicBaseX = (float)(baseExtension * Math.Cos(angle + Math.PI)); // Opposite of tip direction
             float dynamicBaseY = (float)(baseExtension * Math.Sin(angle + Math.PI));
 
             // Base (wider end)
-            points[0] = new PointF(width - sin * startWidth + dynamicBaseX, height + cos * startWidth + dynamicBaseY); // Left base
-            points[1] = new PointF(width + sin * startWidth + dynamicBaseX, height - cos * startWidth + dynamicBaseY); // Right base
+            points[0] = new PointF(centerX - sin * startWidth + dynamicBaseX, centerY + cos * startWidth + dynamicBaseY); // Left base
+            points[1] = new PointF(centerX + sin * startWidth + dynamicBaseX, centerY - cos * startWidth + dynamicBaseY); // Right base
             // Points 2 and 5 close the tail back to the centre width before the blade runs to the
             // tip.
-            points[2] = new PointF(width + sin * startWidth, height - cos * startWidth);
+            points[2] = new PointF(centerX + sin * startWidth, centerY - cos * startWidth);
             // Tip (thinner at the end)
             points[3] = new PointF(endPoint.X + sin * endWidth, endPoint.Y - cos * endWidth); // Right tip
             points[4] = new PointF(endPoint.X - sin * endWidth, endPoint.Y + cos * endWidth); // Left tip
-            points[5] = new PointF(width - sin * startWidth, height + cos * startWidth);
+            points[5] = new PointF(centerX - sin * startWidth, centerY + cos * startWidth);
 
 
             // Draw filled polygon

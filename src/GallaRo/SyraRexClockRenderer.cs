@@ -43,7 +43,7 @@ namespace GallaRo
             g.PageUnit = GraphicsUnit.Pixel;
             g.PageScale = 1.0f; // Ensure no scaling interference
 
-            using Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
+            using Font font = new System.Drawing.Font("Poppins", fontSize, System.Drawing.FontStyle.Regular); // Custom font
 
             int width = LCDWidth;
             int height = LCDHeight;

@@ -40,7 +40,7 @@ namespace GallaRo
             int width = LCDWidth;
             int height = LCDHeight;
 
-            using Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
+            using Font font = new System.Drawing.Font("Poppins", fontSize, System.Drawing.FontStyle.Regular); // Custom font
 
             for (int i = 1; i <= 12; i++)
             {
@@ -65,7 +65,7 @@ namespace GallaRo
             int width = LCDWidth;
             int height = LCDHeight;
 
-            using Font font = new System.Drawing.Font("Poppins", (float)fontSize, System.Drawing.FontStyle.Regular); // Custom font
+            using Font font = new System.Drawing.Font("Poppins", fontSize, System.Drawing.FontStyle.Regular); // Custom font
 
             for (int i = 1; i <= 12; i++)
             {

@@ -7,15 +7,15 @@ namespace ZEUS_CAST.Page.HermesM7
     /// </summary>
     public class HIDB541 : HidTool
     {
-        public int FimwareVer_H;
-        public int FimwareVer_L;
+        public int FirmwareVer_H;
+        public int FirmwareVer_L;
 
         public HIDB541(string FileName, HookHidToMain hookHidToMain, int VerH, int VerL)
         {
             Create_AD(FileName);
             this.hookHidToMain = hookHidToMain;
-            FimwareVer_H = VerH;
-            FimwareVer_L = VerL;
+            FirmwareVer_H = VerH;
+            FirmwareVer_L = VerL;
         }
     }
 }

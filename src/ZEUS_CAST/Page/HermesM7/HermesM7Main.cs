@@ -60,11 +60,11 @@ namespace ZEUS_CAST.Page.HermesM7
             string text = "No mouse connected";
             if (apiMode == 1 && hid541 != null)
             {
-                text = "Wired, firmware " + hid541.FimwareVer_H.ToString("X") + "." + hid541.FimwareVer_L.ToString("X");
+                text = "Wired, firmware " + hid541.FirmwareVer_H.ToString("X") + "." + hid541.FirmwareVer_L.ToString("X");
             }
             if (apiMode == 2 && hid542 != null)
             {
-                text = "Dongle, firmware " + hid542.FimwareVer_H.ToString("X") + "." + hid542.FimwareVer_L.ToString("X");
+                text = "Dongle, firmware " + hid542.FirmwareVer_H.ToString("X") + "." + hid542.FirmwareVer_L.ToString("X");
             }
             if (lastKey != Key.None)
             {

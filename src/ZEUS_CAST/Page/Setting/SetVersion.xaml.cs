@@ -112,11 +112,11 @@ namespace ZEUS_CAST.Page.Setting
                     }
                     if (winmain.hIDB541 != null)
                     {
-                        SetVerHL("B541", winmain.hIDB541.FimwareVer_H, winmain.hIDB541.FimwareVer_L, winmain.hIDB541.FimwareVer_H.ToString("X") + "." + winmain.hIDB541.FimwareVer_L.ToString("X"));
+                        SetVerHL("B541", winmain.hIDB541.FirmwareVer_H, winmain.hIDB541.FirmwareVer_L, winmain.hIDB541.FirmwareVer_H.ToString("X") + "." + winmain.hIDB541.FirmwareVer_L.ToString("X"));
                     }
                     if (winmain.hIDB542 != null)
                     {
-                        SetVerHL("B542", winmain.hIDB542.FimwareVer_H, winmain.hIDB542.FimwareVer_L, winmain.hIDB542.FimwareVer_H.ToString("X") + "." + winmain.hIDB542.FimwareVer_L.ToString("X"));
+                        SetVerHL("B542", winmain.hIDB542.FirmwareVer_H, winmain.hIDB542.FirmwareVer_L, winmain.hIDB542.FirmwareVer_H.ToString("X") + "." + winmain.hIDB542.FirmwareVer_L.ToString("X"));
                     }
                     if (winmain.hIDB533 != null)
                     {
@@ -167,11 +167,11 @@ namespace ZEUS_CAST.Page.Setting
                     }
                     if (winmain.hIDB541 != null)
                     {
-                        SetVerHL("B541", winmain.hIDB541.FimwareVer_H, winmain.hIDB541.FimwareVer_L, winmain.hIDB541.FimwareVer_H.ToString("X") + "." + winmain.hIDB541.FimwareVer_L.ToString("X"));
+                        SetVerHL("B541", winmain.hIDB541.FirmwareVer_H, winmain.hIDB541.FirmwareVer_L, winmain.hIDB541.FirmwareVer_H.ToString("X") + "." + winmain.hIDB541.FirmwareVer_L.ToString("X"));
                     }
                     if (winmain.hIDB542 != null)
                     {
-                        SetVerHL("B542", winmain.hIDB542.FimwareVer_H, winmain.hIDB542.FimwareVer_L, winmain.hIDB542.FimwareVer_H.ToString("X") + "." + winmain.hIDB542.FimwareVer_L.ToString("X"));
+                        SetVerHL("B542", winmain.hIDB542.FirmwareVer_H, winmain.hIDB542.FirmwareVer_L, winmain.hIDB542.FirmwareVer_H.ToString("X") + "." + winmain.hIDB542.FirmwareVer_L.ToString("X"));
                     }
                     if (winmain.hIDB533 != null)
                     {

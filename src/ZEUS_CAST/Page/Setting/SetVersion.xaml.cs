@@ -34,7 +34,7 @@ namespace ZEUS_CAST.Page.Setting
         List<SerVer> ListSerVer = new List<SerVer>();
         /// <summary>
         /// One entry of the online version list. HID is matched against a device product code or
-        /// the app name, and Ve is a dotted version string compared through rf.
+        /// the app name, and Ve is a dotted version string compared through ParseVersion.
         /// </summary>
         [Serializable]
         public class SerVer
@@ -183,7 +183,7 @@ namespace ZEUS_CAST.Page.Setting
                 catch (Exception ex)
                 {
                     // Any other failure lands here and stops adding the remaining rows. This
-                    // includes a short firmware reply in SetVer or a version string that rf cannot
+                    // includes a short firmware reply in SetVer or a version string that ParseVersion cannot
                     // parse.
                     MessageBox.Show("ZEUS CAST: An exception occurred while processing version information." + "：" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
@@ -204,7 +204,7 @@ namespace ZEUS_CAST.Page.Setting
             {
                 if (HID.Equals(obj.HID))
                 {
-                    App = (rf(D_VERSIONS) >= rf(obj.Ve));
+                    App = (ParseVersion(D_VERSIONS) >= ParseVersion(obj.Ve));
                 }
             }
             this.ZeusVer.Verno = D_VERSIONS;
@@ -280,8 +280,8 @@ namespace ZEUS_CAST.Page.Setting
             string Name = ""; string Ver = ""; string Ver_Download = "";
             int H_M = H30[2];
             int L_M = H30[3];
-            // Weights the major number by ten to match rf: bytes 1 and 2 give 12, the same as
-            // rf("1.2").
+            // Weights the major number by ten to match ParseVersion: bytes 1 and 2 give 12, the same as
+            // ParseVersion("1.2").
             int VerNo = (H_M * 10) + L_M;
             ButtonVer bv = new ButtonVer();
             // Starts false, so a device with no entry in the online list is offered as needing an
@@ -291,7 +291,7 @@ namespace ZEUS_CAST.Page.Setting
             {
                 if (pid.Equals(obj.HID))
                 {
-                    Versions = (VerNo >= rf(obj.Ve));
+                    Versions = (VerNo >= ParseVersion(obj.Ve));
                 }
             }
             switch (pid)
@@ -392,7 +392,7 @@ namespace ZEUS_CAST.Page.Setting
             {
                 if (pid.Equals(obj.HID))
                 {
-                    Versions = (VerNo >= rf(obj.Ve));
+                    Versions = (VerNo >= ParseVersion(obj.Ve));
                 }
             }
             ButtonVer bv = new ButtonVer();
@@ -445,7 +445,7 @@ namespace ZEUS_CAST.Page.Setting
         /// Drops the dots and reads the rest as one integer, so "1.2.3" becomes 123. Non-numeric
         /// text throws a FormatException.
         /// </summary>
-        internal static int rf(string VerS)
+        internal static int ParseVersion(string VerS)
         {
             return Convert.ToInt32(VerS.Replace(".", ""));
         }

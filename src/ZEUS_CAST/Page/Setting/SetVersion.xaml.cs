@@ -65,8 +65,7 @@ namespace ZEUS_CAST.Page.Setting
                 // device from being listed twice.
                 StackPanel_Ver.Children.Clear();
 
-                var assemblyproduct = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion; //系統取得
-                this.ZeusVer.Verno = assemblyproduct;
+                this.ZeusVer.Verno = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion; //系統取得
                 try
                 {
                     using var http = new HttpClient();
@@ -197,17 +196,16 @@ namespace ZEUS_CAST.Page.Setting
         {
             bool App = true;
             string HID = "ZEUS CAST";
-            var assemblyproduct = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion; //系統取得
-            string D_VERSIONS = assemblyproduct;
+            string appVersion = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion; //系統取得
             // If the list holds the same HID more than once, the last entry decides.
             foreach (SerVer obj in ListSerVer)
             {
                 if (HID.Equals(obj.HID))
                 {
-                    App = (ParseVersion(D_VERSIONS) >= ParseVersion(obj.Ve));
+                    App = (ParseVersion(appVersion) >= ParseVersion(obj.Ve));
                 }
             }
-            this.ZeusVer.Verno = D_VERSIONS;
+            this.ZeusVer.Verno = appVersion;
             this.ZeusVer.Tag = "https://updates.vendor.example/Software/ZeusCast/ZeusCast.php";
             this.ZeusVer.Click -= ButtonVer_Click;
             this.ZeusVer.Click += ButtonVer_Click;

@@ -189,12 +189,12 @@ namespace ZEUS_CAST.Page.Setting
             }
         }
         /// <summary>
-        /// Compares the running app version with the "ZEUS CAST" entry. With no matching entry App
+        /// Compares the running app version with the "ZEUS CAST" entry. With no matching entry isLatest
         /// stays true, so the button shows as latest and is disabled.
         /// </summary>
         public void SetVerApp()
         {
-            bool App = true;
+            bool isLatest = true;
             string HID = "ZEUS CAST";
             string appVersion = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion; //系統取得
             // If the list holds the same HID more than once, the last entry decides.
@@ -202,14 +202,14 @@ namespace ZEUS_CAST.Page.Setting
             {
                 if (HID.Equals(obj.HID))
                 {
-                    App = (ParseVersion(appVersion) >= ParseVersion(obj.Ve));
+                    isLatest = (ParseVersion(appVersion) >= ParseVersion(obj.Ve));
                 }
             }
             this.ZeusVer.Verno = appVersion;
             this.ZeusVer.Tag = "https://updates.vendor.example/Software/ZeusCast/ZeusCast.php";
             this.ZeusVer.Click -= ButtonVer_Click;
             this.ZeusVer.Click += ButtonVer_Click;
-            if (App)
+            if (isLatest)
             {
                 this.ZeusVer.LatVis = Visibility.Visible;
                 this.ZeusVer.UpVis = Visibility.Hidden;
@@ -230,7 +230,7 @@ namespace ZEUS_CAST.Page.Setting
             string Name = "";
             string Ver = "";
             string Ver_Download = "";
-            bool Versions = true;
+            bool isLatest = true;
             ButtonVer bv = new ButtonVer();
 
             // An unlisted pid leaves the name, version and link empty but still adds a row.
@@ -256,7 +256,7 @@ namespace ZEUS_CAST.Page.Setting
             bv.Verno = Ver;
             bv.Tag = Ver_Download;
             bv.Click += ButtonVer_Click;
-            if (Versions)
+            if (isLatest)
             {
                 bv.LatVis = Visibility.Visible;
                 bv.UpVis = Visibility.Hidden;
@@ -284,12 +284,12 @@ namespace ZEUS_CAST.Page.Setting
             ButtonVer bv = new ButtonVer();
             // Starts false, so a device with no entry in the online list is offered as needing an
             // update.
-            bool Versions = false;
+            bool isLatest = false;
             foreach (SerVer obj in ListSerVer)
             {
                 if (pid.Equals(obj.HID))
                 {
-                    Versions = (VerNo >= ParseVersion(obj.Ve));
+                    isLatest = (VerNo >= ParseVersion(obj.Ve));
                 }
             }
             switch (pid)
@@ -326,7 +326,7 @@ namespace ZEUS_CAST.Page.Setting
             bv.Click += ButtonVer_Click;
             // True means the installed version is at least the listed one, so the row shows latest
             // and the button is disabled. Otherwise the update button opens the download page.
-            if (Versions)
+            if (isLatest)
             {
                 bv.LatVis = Visibility.Visible;
                 bv.UpVis = Visibility.Hidden;
@@ -385,12 +385,12 @@ namespace ZEUS_CAST.Page.Setting
         {
             string Name = ""; string Ver_Download = "";
             int VerNo = (H * 10) + L;
-            bool Versions = false;
+            bool isLatest = false;
             foreach (SerVer obj in ListSerVer)
             {
                 if (pid.Equals(obj.HID))
                 {
-                    Versions = (VerNo >= ParseVersion(obj.Ve));
+                    isLatest = (VerNo >= ParseVersion(obj.Ve));
                 }
             }
             ButtonVer bv = new ButtonVer();
@@ -409,7 +409,7 @@ namespace ZEUS_CAST.Page.Setting
             bv.Verno = ShowVer;
             bv.Tag = Ver_Download;
             bv.Click += ButtonVer_Click;
-            if (Versions)
+            if (isLatest)
             {
                 bv.LatVis = Visibility.Visible;
                 bv.UpVis = Visibility.Hidden;

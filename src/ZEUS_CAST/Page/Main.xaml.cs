@@ -1799,8 +1799,8 @@ namespace ZEUS_CAST.Page
                 // (false, "", 0, 0).
                 if (pid.ToLower().Equals(_Hid.PID.ToLower()))
                 {
-                    Console.WriteLine($"UsbOnline_HID {pid} {_Hid.FimwareVer_H} {_Hid.FimwareVer_L}");
-                    return (true, _Hid.DevicePath, _Hid.FimwareVer_H, _Hid.FimwareVer_L);
+                    Console.WriteLine($"UsbOnline_HID {pid} {_Hid.FirmwareVer_H} {_Hid.FirmwareVer_L}");
+                    return (true, _Hid.DevicePath, _Hid.FirmwareVer_H, _Hid.FirmwareVer_L);
                 }
             }
             return (false, "", 0, 0);

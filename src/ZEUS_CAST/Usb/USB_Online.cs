@@ -24,8 +24,8 @@ namespace ZEUS_CAST.Usb
             /// <summary>
             /// High and low byte of the device's release number (the firmware version).
             /// </summary>
-            public int FimwareVer_H;
-            public int FimwareVer_L;
+            public int FirmwareVer_H;
+            public int FirmwareVer_L;
         }
 
         public List<HIDPort> ListHIDPorts = new List<HIDPort>();
@@ -44,8 +44,8 @@ namespace ZEUS_CAST.Usb
                 HIDPort port = new HIDPort();
                 port.PID = device.ProductID.ToString("X4");
                 port.DevicePath = device.DevicePath;
-                port.FimwareVer_H = device.ReleaseNumberBcd >> 8;
-                port.FimwareVer_L = device.ReleaseNumberBcd & 0xFF;
+                port.FirmwareVer_H = device.ReleaseNumberBcd >> 8;
+                port.FirmwareVer_L = device.ReleaseNumberBcd & 0xFF;
                 if (device.GetMaxFeatureReportLength() > 0)
                 {
                     ListHIDPorts.Insert(control, port);

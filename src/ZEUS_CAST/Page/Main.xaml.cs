@@ -2185,7 +2185,7 @@ namespace ZEUS_CAST.Page
                     if (aeolusP2Tool == null)
                     {
                         aeolusP2Tool = new AeolusP2Tool();
-                        aeolusP2Tool.hook = new AeolusP2Tool.HoolQuantity(aeolusP2Light.HoolQuantity);
+                        aeolusP2Tool.hook = new AeolusP2Tool.HookQuantity(aeolusP2Light.HookQuantity);
                     }
 
                     // contentControl2 sits in the same Grid cell after contentControl, so it draws

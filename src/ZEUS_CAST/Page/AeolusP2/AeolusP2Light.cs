@@ -5,7 +5,7 @@ namespace ZEUS_CAST.Page.AeolusP2
 {
     /// <summary>
     /// Lighting page of the AEOLUS P2 hub. Its button opens the tool over the page; the tool hands
-    /// the quantity back through HoolQuantity.
+    /// the quantity back through HookQuantity.
     /// </summary>
     public class AeolusP2Light : UserControl
     {
@@ -34,7 +34,7 @@ namespace ZEUS_CAST.Page.AeolusP2
         /// <summary>
         /// Takes the quantity chosen in the tool and passes it on to the main window.
         /// </summary>
-        public void HoolQuantity(int quantity)
+        public void HookQuantity(int quantity)
         {
             textQuantity.Text = "Quantity: " + quantity;
             hookPage2Main?.Invoke("B534", quantity);

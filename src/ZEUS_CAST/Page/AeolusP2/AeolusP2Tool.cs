@@ -10,8 +10,8 @@ namespace ZEUS_CAST.Page.AeolusP2
     /// </summary>
     public class AeolusP2Tool : UserControl
     {
-        public delegate void HoolQuantity(int quantity);
-        public HoolQuantity hook;
+        public delegate void HookQuantity(int quantity);
+        public HookQuantity hook;
 
         /// <summary>
         /// The largest quantity offered.

@@ -144,7 +144,7 @@ namespace ZEUS_CAST.Class
             // The value 1 is SW_SHOWNORMAL, which restores and shows the window whether it was
             // minimized or hidden.
             ShowWindow(hwND, 1);
-            startWindow.isIcon_or_Minute = false;
+            startWindow.isMinimizedOrHidden = false;
             return ret;
         }
 
@@ -155,7 +155,7 @@ namespace ZEUS_CAST.Class
                 return false;
             BringWindowToTop(hwND);
             ShowWindow(hwND, 1);
-            startWindow.isIcon_or_Minute = false;
+            startWindow.isMinimizedOrHidden = false;
 
             return true;
         }

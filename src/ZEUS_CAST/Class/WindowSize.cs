@@ -73,7 +73,7 @@ namespace ZEUS_CAST.Class
             if (mainHwnd != IntPtr.Zero)
             {
                 ShowWindow(mainHwnd, 1);
-                startWindow.isIcon_or_Minute = false;
+                startWindow.isMinimizedOrHidden = false;
                 flag = true;
             }
 
@@ -103,7 +103,7 @@ namespace ZEUS_CAST.Class
                     {
                         // The value 6 is SW_MINIMIZE.
                         ShowWindow(hwND, 6);
-                        startWindow.isIcon_or_Minute = true;
+                        startWindow.isMinimizedOrHidden = true;
                     }
                     break;
 
@@ -124,7 +124,7 @@ namespace ZEUS_CAST.Class
                             // The value 0 is SW_HIDE, which removes the window from the taskbar;
                             // the tray click brings it back.
                             ShowWindow(hwND, 0);
-                            startWindow.isIcon_or_Minute = true;
+                            startWindow.isMinimizedOrHidden = true;
                             if (startWindow.notifyIcon != null)
                             {
                                 

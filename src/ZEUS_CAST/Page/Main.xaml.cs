@@ -1348,7 +1348,7 @@ namespace ZEUS_CAST.Page
         /// Read in WM_DISPLAYCHANGE: when true, a display change disarms the WINDOWPOSCHANGING
         /// guard instead of arming it.
         /// </summary>
-        public bool isIcon_or_Minute = false; // Track screen Resolution state
+        public bool isMinimizedOrHidden = false; // Track screen Resolution state
 
         private Rect lastWindowBounds;
 
@@ -1419,10 +1419,10 @@ namespace ZEUS_CAST.Page
                     int bpp = (int)wparam;
                     nint hWnd = GetWindowHandle();
 
-                    // When isIcon_or_Minute is true, a display change disarms the
+                    // When isMinimizedOrHidden is true, a display change disarms the
                     // WM_WINDOWPOSCHANGING guard. Otherwise it arms it, and it stays armed until
                     // Window_MouseDown clears it.
-                    if (isIcon_or_Minute)
+                    if (isMinimizedOrHidden)
                     {
                         isScreenReopened = false;
                         Log.Info($"ZEUS CAST: Resolution Change: {width}x{height}, Color depth: {bpp} bit : 1");

@@ -115,7 +115,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 LoadedBehavior = MediaState.Manual,
                 UnloadedBehavior = MediaState.Manual
             };
-            backgroundMediaViewer.MediaEnded += backgroundMediaElement_MediaEnded;
+            backgroundMediaViewer.MediaEnded += backgroundMediaViewer_MediaEnded;
             preview.Children.Add(backgroundMediaViewer);
 
             backgroundImage = new Image();
@@ -515,7 +515,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// <summary>
         /// The background clip of the preview plays in a loop.
         /// </summary>
-        private void backgroundMediaElement_MediaEnded(object sender, RoutedEventArgs e)
+        private void backgroundMediaViewer_MediaEnded(object sender, RoutedEventArgs e)
         {
             backgroundMediaViewer.Position = TimeSpan.Zero;
             backgroundMediaViewer.Play();
@@ -1031,8 +1031,8 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                 // cover the video.
                 backgroundImage.Source = new BitmapImage(new Uri(staticImagePath, UriKind.RelativeOrAbsolute)); // 使用Uri加載靜態圖片
                 backgroundMediaViewer.Source = videoUri; // 使用Uri處理影片路徑
-                backgroundMediaViewer.MediaEnded -= backgroundMediaElement_MediaEnded;
-                backgroundMediaViewer.MediaEnded += backgroundMediaElement_MediaEnded; // 添加事件處理程序
+                backgroundMediaViewer.MediaEnded -= backgroundMediaViewer_MediaEnded;
+                backgroundMediaViewer.MediaEnded += backgroundMediaViewer_MediaEnded; // 添加事件處理程序
                 backgroundMediaViewer.Play(); // 播放影片
             }
 

@@ -236,7 +236,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         }
         /// <summary>
         /// Adds one tile to u: an 88x88 Grid with the thumbnail at index 0 and the delete button at
-        /// index 1. S reads Children[1] as the delete button, so keep this order. i 1 wires the
+        /// index 1. SetTileLock reads Children[1] as the delete button, so keep this order. i 1 wires the
         /// image handlers, i 2 the video handlers, and any other value wires none. filePath is the file
         /// path and is stored in both buttons' Tag.
         /// </summary>
@@ -344,9 +344,9 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             {
                 // The previous tile is unlocked before the new one is locked. If both are the same
                 // tile, it ends up locked.
-                RadioButtonChecke(radioButtonOd, 1);
+                SetTileLock(radioButtonOd, 1);
             }             
-            RadioButtonChecke(radioButtonNw, 2);
+            SetTileLock(radioButtonNw, 2);
             radioButtonOd = radioButtonNw;
             string s= radioButtonOd.Tag.ToString();
             UsrBackPath = s;
@@ -375,7 +375,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
         /// paths containing "Default". i 2 locks the tile. R.Content must be the Grid from BkUi;
         /// any other content throws at the cast.
         /// </summary>
-        public void RadioButtonChecke(RadioButton R,int i)
+        public void SetTileLock(RadioButton R,int i)
         {
             bool isDefault = !(R.Tag.ToString().IndexOf("Default") == -1);
             Grid? Gr;

@@ -1056,7 +1056,7 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
             // The previous selection is unchecked before the lists are scanned.
             if (radioButtonOd != null)
             {
-                RadioButtonChecke(radioButtonOd, 1);
+                SetTileLock(radioButtonOd, 1);
             }
 
             foreach (var child in UniformGrid_Img.Children)
@@ -1068,15 +1068,15 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                         // Picture entries match on the trimmed path, ignoring case.
                         if (radioButton.Tag.ToString().Trim().Equals(s.Trim(), StringComparison.OrdinalIgnoreCase))
                         {
-                            Console.WriteLine(string.Format("UniformGrid_Img {0} same as(1)", radioButton.Tag)); RadioButtonChecke(radioButton, 2);
+                            Console.WriteLine(string.Format("UniformGrid_Img {0} same as(1)", radioButton.Tag)); SetTileLock(radioButton, 2);
                         }
                         else if (radioButton.Tag.ToString().Equals(s, StringComparison.OrdinalIgnoreCase))
                         {
-                            Console.WriteLine(string.Format("UniformGrid_Img {0} same as(2)", radioButton.Tag)); RadioButtonChecke(radioButton, 2);
+                            Console.WriteLine(string.Format("UniformGrid_Img {0} same as(2)", radioButton.Tag)); SetTileLock(radioButton, 2);
                         }
                         else
                         {
-                            RadioButtonChecke(radioButton, 1);
+                            SetTileLock(radioButton, 1);
                         }
                     }
                 }
@@ -1095,11 +1095,11 @@ namespace ZEUS_CAST.Page.ChioneLCDDisplay
                         // Video entries match on the trimmed path, ignoring case.
                         if (radioButton.Tag.ToString().Trim().Equals(s.Trim(), StringComparison.OrdinalIgnoreCase))
                         {
-                            RadioButtonChecke(radioButton, 2);
+                            SetTileLock(radioButton, 2);
                         }
                         else
                         {
-                            RadioButtonChecke(radioButton, 1);
+                            SetTileLock(radioButton, 1);
                         }
                     }
                 }

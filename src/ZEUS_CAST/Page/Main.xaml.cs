@@ -46,7 +46,7 @@ namespace ZEUS_CAST.Page
         AeolusP2Light aeolusP2Light;
         AeolusP2FanSpeed aeolusP2FanSpeed;
         AeolusP2Tool aeolusP2Tool;
-        public AeolusP2.HIDB534II hIDB5342;
+        public AeolusP2.HIDB534II hIDB534;
 
         public ChioneLCDDisplay.ChioneLCDMain lChioneLCDMain;
         public BoreasLCDDisplay.BoreasLCDMain lBoreasLCDMain;
@@ -421,10 +421,10 @@ namespace ZEUS_CAST.Page
             }
 
             // AEOLUS P2
-            if (hIDB5342 != null)
+            if (hIDB534 != null)
             {
-                hIDB5342.StopThread();
-                hIDB5342 = null;
+                hIDB534.StopThread();
+                hIDB534 = null;
             }
 
             // BOREAS
@@ -729,7 +729,7 @@ namespace ZEUS_CAST.Page
                     case "AeolusP2Light":
                         if (aeolusP2Light == null)
                         {
-                            aeolusP2Light = new AeolusP2Light(hIDB5342);
+                            aeolusP2Light = new AeolusP2Light(hIDB534);
                             aeolusP2Light.hookPage2Main += new AeolusP2Light.HookPage2Main(HookPage2Main);
                             Application.Current.Properties["aeolusP2Light"] = aeolusP2Light;
                         }
@@ -739,7 +739,7 @@ namespace ZEUS_CAST.Page
                     case "AeolusP2FanSpeed":
                         if (aeolusP2FanSpeed == null)
                         {
-                            aeolusP2FanSpeed = new AeolusP2FanSpeed(hIDB5342, this);
+                            aeolusP2FanSpeed = new AeolusP2FanSpeed(hIDB534, this);
                         }
                         contentControl.Content = aeolusP2FanSpeed;
                         HelpWeb = "https://www.vendor.example/Software/ZeusCast/Aeolus_P2";
@@ -1938,17 +1938,17 @@ namespace ZEUS_CAST.Page
                 case "B534":// AEOLUS P2
                     if (!bIsOnline)
                     {
-                        if (hIDB5342 != null)
+                        if (hIDB534 != null)
                         {
-                            hIDB5342.StopThread();
+                            hIDB534.StopThread();
                         }
-                        hIDB5342 = null;
+                        hIDB534 = null;
                         break;
                     }
 
                     // A new HID object is built on every online event. Its pages are then
                     // discarded and rebuilt around it, so they never hold the previous object.
-                    hIDB5342 = new AeolusP2.HIDB534II(sDevPath, HookHidToMain);
+                    hIDB534 = new AeolusP2.HIDB534II(sDevPath, HookHidToMain);
 
                     // 
                     aeolusP2Light = null;
@@ -1960,13 +1960,13 @@ namespace ZEUS_CAST.Page
 
                     if (aeolusP2Light == null)
                     {
-                        aeolusP2Light = new AeolusP2Light(hIDB5342);
+                        aeolusP2Light = new AeolusP2Light(hIDB534);
                         aeolusP2Light.hookPage2Main += new AeolusP2Light.HookPage2Main(HookPage2Main);
                         Application.Current.Properties["aeolusP2Light"] = aeolusP2Light;
                     }
                     if (aeolusP2FanSpeed == null)
                     {
-                        aeolusP2FanSpeed = new AeolusP2FanSpeed(hIDB5342, this);
+                        aeolusP2FanSpeed = new AeolusP2FanSpeed(hIDB534, this);
                     }
                     break;
                 case "B53A":// BOREAS

@@ -74,9 +74,9 @@ namespace ZEUS_CAST.Page.Setting
                     var response = await http.GetStringAsync("https://updates.vendor.example/Software/ZeusCast/Version.php");
                     ListSerVer = JsonConvert.DeserializeObject<List<SerVer>>(response);
                     SetVerApp();
-                    if (winmain.hIDB5342 != null)
+                    if (winmain.hIDB534 != null)
                     {
-                        hid534 = winmain.hIDB5342;
+                        hid534 = winmain.hIDB534;
                         SetVer("B534", hid534.USB_30H());
                     }
                     if (winmain.lBoreasLCDMain != null)
@@ -129,9 +129,9 @@ namespace ZEUS_CAST.Page.Setting
                     // Without the online list the device rows are still built, so the installed
                     // firmware versions stay visible.
                     MessageBox.Show("ZEUS CAST: Unable to download remote version information." + "：" + ex.Message, "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                    if (winmain.hIDB5342 != null)
+                    if (winmain.hIDB534 != null)
                     {
-                        hid534 = winmain.hIDB5342;
+                        hid534 = winmain.hIDB534;
                         SetVer("B534", hid534.USB_30H());
                     }
                     if (winmain.lBoreasLCDMain != null)
